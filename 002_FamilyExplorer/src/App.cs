@@ -1,0 +1,61 @@
+using System.Windows.Forms;
+
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+using System.Web;
+
+
+namespace FamilyExplorer
+{
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    class App : IExternalApplication
+    {
+
+        private static RevitForm revitForm;
+        private static FormMain mainForm;
+
+        public static FormMain MainForm
+        {
+            get
+            {
+                return App.mainForm;
+            }
+            set
+            {
+                App.mainForm = value;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void ShowMainForm2()
+        {
+            FormMain mainForm = App.MainForm;
+            if (mainForm == null)
+            {
+                App.MainForm = new FormMain();
+                FormMain mainForm2 = App.MainForm;
+
+                Application.EnableVisualStyles();
+                Application.DoEvents();
+                mainForm2.ShowDialog().ToString();
+            }
+            else
+            {
+                App.MainForm.WindowState = FormWindowState.Normal;
+                App.MainForm.Activate();
+            }
+
+        }
+        public Autodesk.Revit.UI.Result OnShutdown(Autodesk.Revit.UI.UIControlledApplication application)
+        {
+            return Autodesk.Revit.UI.Result.Succeeded;
+        }
+        public Autodesk.Revit.UI.Result OnStartup(Autodesk.Revit.UI.UIControlledApplication application)
+        {
+            return Autodesk.Revit.UI.Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FamilyExplorer
+{
+    class ConfigHelper
+    {
+        private static string webService;
+
+        private static string familyService;
+    }
+}

@@ -1,0 +1,7 @@
+namespace FamilyExplorer
+{
+    class FamliyFileHelper
+    {
+        public static Autodesk.Revit.UI.UIApplication revitUIApp;
+    }
+}

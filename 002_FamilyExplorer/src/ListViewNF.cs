@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+
+
+namespace FamilyExplorer
+{
+    class ListViewNF : System.Windows.Forms.ListView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FamilyExplorer
+{
+    class MyMD5
+    {
+    }
+}
