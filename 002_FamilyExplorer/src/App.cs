@@ -15,9 +15,9 @@ namespace FamilyExplorer
     {
 
         private static RevitForm revitForm;
-        private static FormMain mainForm;
+        private static FormExplorer mainForm;
 
-        public static FormMain MainForm
+        public static FormExplorer MainForm
         {
             get
             {
@@ -32,11 +32,11 @@ namespace FamilyExplorer
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ShowMainForm2()
         {
-            FormMain mainForm = App.MainForm;
+            FormExplorer mainForm = App.MainForm;
             if (mainForm == null)
             {
-                App.MainForm = new FormMain();
-                FormMain mainForm2 = App.MainForm;
+                App.MainForm = new FormExplorer();
+                FormExplorer mainForm2 = App.MainForm;
 
                 Application.EnableVisualStyles();
                 Application.DoEvents();

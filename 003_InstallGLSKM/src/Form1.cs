@@ -186,7 +186,7 @@ namespace InstallGLSKM
             {
                 foreach (string keyName in regKey.GetSubKeyNames())
                 {
-                    if (keyName.Equals("R18.0") || keyName.Equals("R18.1") || keyName.Equals("R18.2"))
+                    if (keyName.Equals("R18.0", StringComparison.OrdinalIgnoreCase) || keyName.Equals("R18.1", StringComparison.OrdinalIgnoreCase) || keyName.Equals("R18.2", StringComparison.OrdinalIgnoreCase))
                     {
                         Microsoft.Win32.RegistryKey regForProductKey = regKey.OpenSubKey(keyName, false);
                         if (regForProductKey != null)
@@ -224,6 +224,13 @@ namespace InstallGLSKM
 
         private void UnInstallRevit()
         {
+            string strCommonAppDatadir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            for (int year = 2014; year <= 2017; year++)
+            {
+                string fileName = strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\" + year + "\\1BrirodorRevitKM.addin";
+                if (System.IO.File.Exists(fileName))
+                    System.IO.File.Delete(fileName);
+            }
         }
 
 
@@ -238,7 +245,7 @@ namespace InstallGLSKM
             {
                 foreach (string keyName in regKey.GetSubKeyNames())
                 {
-                    if (keyName.Equals("R18.0") || keyName.Equals("R18.1") || keyName.Equals("R18.2"))
+                    if (keyName.Equals("R18.0", StringComparison.OrdinalIgnoreCase) || keyName.Equals("R18.1", StringComparison.OrdinalIgnoreCase) || keyName.Equals("R18.2", StringComparison.OrdinalIgnoreCase))
                     {
                         Microsoft.Win32.RegistryKey regForProductKey = regKey.OpenSubKey(keyName, false);
                         if (regForProductKey != null)
@@ -250,7 +257,7 @@ namespace InstallGLSKM
                                 if (regForOwnerKey != null)
                                 {
                                     List<string> applicationNameList = regForOwnerKey.GetSubKeyNames().ToList();
-                                    int index = applicationNameList.FindIndex(str => str.Equals(strApplicationName));
+                                    int index = applicationNameList.FindIndex(str => str.Equals(strApplicationName, StringComparison.OrdinalIgnoreCase));
 
                                     if (index != -1)
                                     {

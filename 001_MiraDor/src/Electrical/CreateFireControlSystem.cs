@@ -19,7 +19,7 @@ namespace MiraDor.Electrical
     [Transaction(TransactionMode.Manual)]
     [Journaling(JournalingMode.UsingCommandData)]
     [Regeneration(RegenerationOption.Manual)]
-    public class CreateFireControlSystem
+    public class CreateFireControlSystem : IExternalCommand
     {
         DisplayUnitType dut;
 
@@ -37,7 +37,7 @@ namespace MiraDor.Electrical
             // Drops the last folder of the assembly directory, so the families are read from the
             // parent folder. For example, an assembly in C:\A\bin loads from
             // C:\A\Family\Electrical.
-            string rootPath = appStartupPath.Substring(0, appStartupPath.LastIndexOf('\\'));
+            string rootPath = Path.GetDirectoryName(appStartupPath);
             string familyPath = string.Format("{0}\\Family\\Electrical", rootPath);
 
             List<ElementSet> fireElementSet = new List<ElementSet>();
@@ -291,6 +291,9 @@ namespace MiraDor.Electrical
                                 else if (tmpName.IndexOf("消防-广播") >= 0)
                                 {
                                     fireBroadCastBox.Insert(e);
+                                    // Records the highest floor index that has broadcast
+                                    // devices, as maxX0 does for manual alarm buttons.
+                                    maxY0 = nIndex;
                                 }
                                 else if (tmpName.IndexOf("消防-消防电话") >= 0)
                                 {

@@ -17,7 +17,7 @@ namespace MiraDor.Electrical
     [Transaction(TransactionMode.Manual)]
     [Regeneration(RegenerationOption.Manual)]
     [Journaling(JournalingMode.NoCommandData)]
-    public class CreatePowerSupplySystem
+    public class CreatePowerSupplySystem : IExternalCommand
     {
         private DisplayUnitType dut;
         private Document m_Doc;
@@ -36,7 +36,7 @@ namespace MiraDor.Electrical
             // Families are looked up in Family\Electrical under the parent of the add-in's folder.
             // For example, an assembly in "...\Addin\bin" reads from
             // "...\Addin\Family\Electrical".
-            var RootPath = FilePath.Substring(0, FilePath.LastIndexOf('\\'));
+            var RootPath = System.IO.Path.GetDirectoryName(FilePath);
             string FamilyFolderPath = RootPath+"\\Family\\Electrical";
             //get default display unitType
             Autodesk.Revit.DB.UnitType unitType = Autodesk.Revit.DB.UnitType.UT_Length;
@@ -583,7 +583,7 @@ namespace MiraDor.Electrical
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                         }
                         //干线导线
-                        string strHandLine = GetTrunkWireType(type, CompPowerS, p);
+                        string strHandLine = GetTrunkWireType(type, CompPowerS * 1000, p);
                         tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.CovertToAPI(y6 + 5 + 15 - 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                            Unit.CovertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_TOP | TextAlignFlags.TEF_ALIGN_LEFT, strHandLine);
                         TextLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 15, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + (strHandLine.Length * 2), y6 + 5 + 15, 0));
@@ -939,7 +939,7 @@ namespace MiraDor.Electrical
                             x = CurrentX + 15 + 25;
                             y = CurrentY - 24 + 6;
                             //绘制干线导线
-                            string strHandLine = GetTrunkWireType(type, CompPowerS, p);
+                            string strHandLine = GetTrunkWireType(type, CompPowerS * 1000, p);
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                Unit.CovertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_CENTER, strHandLine);
 

@@ -13,12 +13,22 @@ namespace FamilyExplorer.RemoteFamilyDBService
     public class EditDataCompletedEventArgs : AsyncCompletedEventArgs
     {
         private object[] results;
+
+        internal EditDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
     }
 
 	[DebuggerStepThrough, GeneratedCode("System.Web.Services", "4.0.30319.33440")]
 	public class DeleteDataCompletedEventArgs : AsyncCompletedEventArgs
     {
         private object[] results;
+
+        internal DeleteDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
     }
 
 
@@ -27,6 +37,11 @@ namespace FamilyExplorer.RemoteFamilyDBService
 	public class EditCateGoryDataCompletedEventArgs : AsyncCompletedEventArgs
     {
         private object[] results;
+
+        internal EditCateGoryDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
     }
 
 
@@ -34,5 +49,10 @@ namespace FamilyExplorer.RemoteFamilyDBService
     public class EditPathDataCompletedEventArgs : AsyncCompletedEventArgs
     {
         private object[] results;
+
+        internal EditPathDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
     }
 }
