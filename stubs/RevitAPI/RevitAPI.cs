@@ -313,10 +313,7 @@ namespace Autodesk.Revit.DB
         public Element LineStyle { get; set; }
     }
 
-    public class GraphicsStyle : Element
-    {
-        public Category GraphicsStyleCategory { get; set; }
-    }
+    public class GraphicsStyle : Element { }
 
     public class Family : Element
     {
@@ -385,7 +382,7 @@ namespace Autodesk.Revit.DB
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) { }
         public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType)
         {
-            return projection ?? (projection = new GraphicsStyle { Name = Name, GraphicsStyleCategory = this });
+            return projection ?? (projection = new GraphicsStyle { Name = Name });
         }
     }
 
@@ -493,7 +490,6 @@ namespace Autodesk.Revit.DB
             return removed.Select(e => e.Id).ToList();
         }
 
-        internal IEnumerable<Element> Collect() { return elements; }
         internal int UndoMark { get { return undo.Count; } }
         internal void OnUndo(Action action) { undo.Add(action); }
         internal void UndoTo(int mark)
@@ -508,7 +504,7 @@ namespace Autodesk.Revit.DB
     {
         private IEnumerable<Element> elements;
 
-        public FilteredElementCollector(Document document) { elements = document.Collect(); }
+        public FilteredElementCollector(Document document) { elements = document.Elements; }
 
         public FilteredElementCollector OfClass(Type type)
         {
