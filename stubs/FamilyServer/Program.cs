@@ -1,6 +1,7 @@
 // Stand-in for the family server, which can't be had here. It answers, over SOAP on a loopback
 // port, the one call that FamilyExplorer's web-service client makes: StartDir(folder) is true where
-// that folder exists under the root folder it serves, false otherwise.
+// that folder exists under the root folder it serves, false otherwise. It serves until it is stopped
+// (Ctrl+C, or kill) and reads nothing from standard input, so it can run in the background.
 //   mono FamilyServer.exe <port> <root folder>
 using System;
 using System.IO;
@@ -19,10 +20,9 @@ namespace FamilyServer
 
         public static void Main(string[] args)
         {
-            HttpListener listener = Start(int.Parse(args[0]), args[1]);
-            Console.WriteLine("Serving " + args[1] + " at http://127.0.0.1:" + args[0] + "/webservice.asmx until Enter is pressed.");
-            Console.ReadLine();
-            listener.Stop();
+            Start(int.Parse(args[0]), args[1]);
+            Console.WriteLine("Serving " + args[1] + " at http://127.0.0.1:" + args[0] + "/webservice.asmx until stopped (Ctrl+C, or kill).");
+            Thread.Sleep(Timeout.Infinite);
         }
 
         /// <summary>Answers requests on 127.0.0.1:port, on a background thread, until stopped.</summary>
