@@ -92,14 +92,18 @@ namespace Tests
         }
 
         [Fact]
-        public void UninstallRemovesTheManifestsAndTheAutoCadLoader()
+        public void UninstallRemovesTheManifestsTheAutoCadLoaderAndTheCertificate()
         {
             WriteManifest(2014);
             WriteManifest(2017);
             Registry.CurrentUser.CreateSubKey(AutoCad + @"\R18.1\ACAD-9001:804\Applications\GLSKM").Close();
             Registry.CurrentUser.CreateSubKey(AutoCad + @"\R18.1\ACAD-9001:804\Applications\Other").Close();
 
+            Main("1");
             Main();
+
+            Assert.False(InStore(StoreName.AuthRoot));
+            Assert.False(InStore(StoreName.TrustedPublisher));
 
             Assert.False(File.Exists(Manifest(2014)));
             Assert.False(File.Exists(Manifest(2017)));

@@ -231,6 +231,28 @@ namespace InstallGLSKM
                 if (System.IO.File.Exists(fileName))
                     System.IO.File.Delete(fileName);
             }
+
+            string installTargetPath = Directory.GetParent(Path.GetDirectoryName(Assembly.GetAssembly(this.GetType()).Location)).FullName;
+            UnRegisterCertification(installTargetPath);
+        }
+
+        /// <summary>
+        /// 卸载证书：从安装时加入的两个证书存储中移除
+        /// </summary>
+        /// <param name="installTargetPath"></param>
+        public void UnRegisterCertification(string installTargetPath)
+        {
+            X509Certificate2 cer = new X509Certificate2(installTargetPath + "\\Start\\BRIRODORCert.cer");
+
+            X509Store rootStore = new X509Store(StoreName.AuthRoot, StoreLocation.LocalMachine);
+            rootStore.Open(OpenFlags.ReadWrite);
+            rootStore.Remove(cer);
+            rootStore.Close();
+
+            X509Store store = new X509Store(StoreName.TrustedPublisher, StoreLocation.LocalMachine);
+            store.Open(OpenFlags.ReadWrite);
+            store.Remove(cer);
+            store.Close();
         }
 
 
