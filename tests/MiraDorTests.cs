@@ -75,6 +75,9 @@ namespace Tests
             Assert.Contains("BV-3X4  KBG20CC FC", texts);
             Assert.Contains("配电-横向-母线", Styles(doc));
             Assert.Contains("微型漏电保护断路器图例-横向", Symbols(doc));
+            Assert.Contains("SPD浪涌保护器图例-横向", Symbols(doc));
+            // AL1's total counts its 2 kW and 5 kW reserves, as the vertical layout does.
+            Assert.Contains(texts, t => t.StartsWith("Pe=23.72KW"));
         }
 
         [Fact]
@@ -129,6 +132,14 @@ namespace Tests
             Assert.Contains("三相预留", sample);
             Assert.Contains("GS202-C32/0.03\nΔt<0.1s", sample);
             Assert.Contains("浪涌保护", sample);
+
+            // A 10 kW three-phase reserve is rated from the three-phase table (25 A; the
+            // single-phase one gives 50 A) and counts in Pe.
+            Document reserved = OneBoard(ElectricalPhase.ThreePhase, "插座", 5, "3-#4");
+            reserved.Elements.OfType<FamilyInstance>().Single().Parameters.Add(new Parameter("三相预留功率(KW)", ParameterType.Number, StorageType.Double, 10.0));
+            List<string> texts = DrawVertical(reserved);
+            Assert.Contains("GS202-C25/0.03\nΔt<0.1s", texts);
+            Assert.Contains(texts, t => t.StartsWith("Pe=11.10KW"));
         }
 
         [Fact]

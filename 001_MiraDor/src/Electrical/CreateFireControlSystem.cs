@@ -264,8 +264,8 @@ namespace MiraDor.Electrical
                                 {
                                     hand.Insert(e);
                                     // Records the highest floor index that has manual alarm
-                                    // buttons. The telephone trunk is later drawn only up to that
-                                    // row.
+                                    // buttons or fire phones. The telephone trunk is later drawn
+                                    // only up to that row.
                                     maxX0 = nIndex;
                                 }
                                 else if (tmpName.IndexOf("消防-声光报警器") >= 0)
@@ -298,6 +298,7 @@ namespace MiraDor.Electrical
                                 else if (tmpName.IndexOf("消防-消防电话") >= 0)
                                 {
                                     fireTelCradle.Insert(e);
+                                    maxX0 = nIndex;
                                 }
                                 else if (tmpName.IndexOf("消防-消火栓启泵按钮") >= 0)
                                 {
@@ -584,7 +585,8 @@ namespace MiraDor.Electrical
                     tmpX = posX;
                     lineFireMainSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, maxY, 0));
                     // The telephone trunk runs only up to the telephone branch height of the
-                    // highest floor with manual buttons. For example, maxX0 = 3 gives y = 215.
+                    // highest floor with manual buttons or phones. For example, maxX0 = 3 gives
+                    // y = 215.
                     if (maxX0 >= 0)
                     {
                         posX = Y;
@@ -658,13 +660,13 @@ namespace MiraDor.Electrical
                 e = e2;
                 break;
             }
-            // Here only the Chinese schedule level parameter name is read. If it is not found, an
-            // empty string is returned.
+            // The schedule level parameter is read under either the Chinese or the English name,
+            // as in the grouping. If it is not found, an empty string is returned.
             if (e.LevelId.IntegerValue == ElementId.InvalidElementId.IntegerValue)
             {
                 foreach (Parameter e2p in e.Parameters)
                 {
-                    if ("明细表标高" == e2p.Definition.Name)
+                    if ("明细表标高" == e2p.Definition.Name || "Schedule Level" == e2p.Definition.Name)
                     {
                         strLevel = e2p.AsValueString();
                         break;

@@ -79,6 +79,7 @@ namespace MiraDor.Electrical
                             // Symbols are loaded before drawing, because CreaetFamilyInstance can
                             // only find families already in the document.
                             m_Doc.LoadFamily(FamilyFolderPath + "\\SPD浪涌保护器图例.rfa");
+                            m_Doc.LoadFamily(FamilyFolderPath + "\\SPD浪涌保护器图例-横向.rfa");
                             m_Doc.LoadFamily(FamilyFolderPath + "\\熔断器图例.rfa");
                             m_Doc.LoadFamily(FamilyFolderPath + "\\熔断器图例-横向.rfa");
                             m_Doc.LoadFamily(FamilyFolderPath + "\\微型断路器图例.rfa");
@@ -424,8 +425,11 @@ namespace MiraDor.Electrical
                             x3 += ESysWidth;
                             x4 = x3;
                         }
+                        // The three-phase reserve is in kW and joins the three-phase total in
+                        // watts, as the single-phase reserve joins its phase above.
                         if (fTriPhaseReserved > 0)
                         {
+                            TriPower += (fTriPhaseReserved * 1000);
                             string sPhase = "L1,L2,L3";
                             x = x1 + (ESysWidth / 2);
                             y = GridHeight + 4;
@@ -457,7 +461,7 @@ namespace MiraDor.Electrical
                             OutletLine.Append(new XYZ(x3, y5, 0), new XYZ(x4, y6, 0));//绘制出线线条
                             //绘制开关及字段
                             string FamilyName = "微型漏电保护断路器图例";
-                            string Kind = "GS202-C" + (GetSinglePhaseSwitch(fTriPhaseReserved * 1000)).ToString() + "/0.03\nΔt<0.1s";
+                            string Kind = "GS202-C" + (GetTriphaseSwitch(fTriPhaseReserved * 1000)).ToString() + "/0.03\nΔt<0.1s";
                             CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
                             //绘制字段
                             //绘制支路导线字段
@@ -561,8 +565,8 @@ namespace MiraDor.Electrical
                         InletLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5, 0));
                         InletLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 10, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 20, 0));
                         // Total installed power sums the three phase totals and the three-phase
-                        // circuits. It is then kept in kW for display and multiplied back by 1000
-                        // wherever a watt-based table is used.
+                        // circuits, reserves included. It is then kept in kW for display and
+                        // multiplied back by 1000 wherever a watt-based table is used.
                         double CompPowerS = ATriPower + BTriPower + CTriPower + TriPower;
                         CompPowerS /= 1000;
                         //器具名称
@@ -929,7 +933,9 @@ namespace MiraDor.Electrical
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, fPanel.Name);
                             
                             //绘制配电箱电流等信息
-                            double CompPowerS = ATriPower + BTriPower + CTriPower + TriPower;//功率
+                            // The reserves draw no row here but count in the total, as in the
+                            // vertical layout.
+                            double CompPowerS = ATriPower + BTriPower + CTriPower + TriPower + (fSinglePhaseReserved + fTriPhaseReserved) * 1000;//功率
                             CompPowerS /= 1000;
 
 

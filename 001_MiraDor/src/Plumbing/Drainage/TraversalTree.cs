@@ -171,10 +171,10 @@ namespace MiraDor.Plumbing.Drainage
                     m_startingElementNode = startingPointNode;
                 }
                 //获取起始节点的标高
-                LocationCurve startingCurve = (GetElementById(startingPointNode.Id) as Pipe).Location as LocationCurve;
-                XYZ startEndPoint = startingCurve.Curve.GetEndPoint(0);
-                // The root must be a pipe here, or the cast gives null and this line throws. Its
-                // level comes from its start point's Z.
+                LocationCurve startingCurve = GetElementById(startingPointNode.Id).Location as LocationCurve;
+                XYZ startEndPoint = startingCurve != null ? startingCurve.Curve.GetEndPoint(0) : (GetElementById(startingPointNode.Id).Location as LocationPoint).Point;
+                // A pipe root takes its level from its start point's Z, and base equipment from its
+                // location point.
                 startingPointNode.Level = GetElementLevel(startEndPoint.Z);
                 //自顶向下
                 Traverse(system, startingPointNode);
@@ -295,7 +295,7 @@ namespace MiraDor.Plumbing.Drainage
                         Pipe parentPipe = GetElementById(elementNode.Id) as Pipe;
                         // Diameters are compared with exact double equality, so a small rounding
                         // gap in the model stops a merge.
-                        if (parentPipe.Diameter == currentPipe.Diameter && temp.Level.Id == elementNode.Level.Id)
+                        if (parentPipe != null && parentPipe.Diameter == currentPipe.Diameter && temp.Level.Id == elementNode.Level.Id)
                         {
                             changed = true;
                             elementNode.ChildNodes.Clear();
@@ -457,7 +457,7 @@ namespace MiraDor.Plumbing.Drainage
                     //第二个点的设置
                     //如果有父亲节点,判断当前节点的高度是否高与父亲节点
                     bool isUpslope = false;
-                    if (elementNode.Parent != null)
+                    if (elementNode.Parent != null && GetElementById(elementNode.Parent.Id) is Pipe)
                     {
                         LocationCurve parentCurve = (GetElementById(elementNode.Parent.Id) as Pipe).Location as LocationCurve;
                         XYZ parentStartPoint = parentCurve.Curve.GetEndPoint(0);
@@ -633,7 +633,7 @@ namespace MiraDor.Plumbing.Drainage
                     elementNode.LinesEndPoint.Add(HomePipe);
                 }
             }
-            else if (GetElementById(elementNode.Parent.Id) is Pipe)
+            else if (elementNode.Parent != null && GetElementById(elementNode.Parent.Id) is Pipe)
             {
                 elementNode.PipeType = TreeNode.PipeObjectType.INHERIT_PARENT;
             }
@@ -671,6 +671,11 @@ namespace MiraDor.Plumbing.Drainage
         private void SetPipeLevel(TreeNode elementNode)
         {
             Pipe currentPipe = GetElementById(elementNode.Id) as Pipe;
+            // Base equipment at the root keeps the level that Traverse gave it.
+            if (currentPipe == null)
+            {
+                return;
+            }
             LocationCurve currentPipeCurve = currentPipe.Location as LocationCurve;
             XYZ currentStartPoint = currentPipeCurve.Curve.GetEndPoint(0);
             XYZ currentEndPoint = currentPipeCurve.Curve.GetEndPoint(1);
@@ -766,11 +771,11 @@ namespace MiraDor.Plumbing.Drainage
         {
             LocationCurve curve = (GetElementById(elementNode.Id) as Pipe).Location as LocationCurve;
             XYZ start = curve.Curve.GetEndPoint(0);
-            Level level = null;
+            Level level = m_Level[0];
             foreach (Level le in m_Level)
             {
                 // This returns the highest kept level that lies strictly below the start Z. A pipe
-                // at or below the lowest level leaves level null, and this line then throws.
+                // at or below the lowest level takes the lowest level.
                 if (start.Z <= le.Elevation)
                 {
                     break;
@@ -788,7 +793,7 @@ namespace MiraDor.Plumbing.Drainage
         /// <returns>当前节点所属的楼层高度</returns>
         private double GetCurrentElementLevelHight(double elevation)
         {
-            Level level = null;
+            Level level = m_Level[0];
             foreach (Level le in m_Level)
             {
                 if (elevation <= le.Elevation)
@@ -817,8 +822,7 @@ namespace MiraDor.Plumbing.Drainage
                     return le.Elevation;
                 }
             }
-            // Above the top kept level, this returns m_MaxLevel, while the elevation-based
-            // overload returns 0. Callers given 0 treat every height as above the next floor.
+            // Above the top kept level, both overloads return m_MaxLevel.
             return m_MaxLevel.Elevation;
         }
         /// <summary>
@@ -834,7 +838,7 @@ namespace MiraDor.Plumbing.Drainage
                     return le.Elevation;
                 }
             }
-            return 0;
+            return m_MaxLevel.Elevation;
         }
         /// <summary>
         /// 获取当前节点的矫正高度
@@ -901,7 +905,7 @@ namespace MiraDor.Plumbing.Drainage
         {
             LocationCurve currentPipeCurve = (GetElementById(node.Id) as Pipe).Location as LocationCurve;
             XYZ currentPoint = currentPipeCurve.Curve.GetEndPoint(0);
-            Level refLevel = null;
+            Level refLevel = m_Level[0];
             foreach (Level level in m_Level)
             {
                 if (level.Elevation < currentPoint.Z)
@@ -921,11 +925,11 @@ namespace MiraDor.Plumbing.Drainage
         /// <returns></returns>
         private Level GetElementLevel(double Elevation)
         {
-            Level refLevel = null;
+            Level refLevel = m_Level[0];
             foreach (Level level in m_Level)
             {
                 // This uses a strict less-than, so a point exactly on a level belongs to the level
-                // below. It returns null when the point is at or below the lowest level.
+                // below. A point at or below the lowest level takes the lowest level.
                 if (level.Elevation < Elevation)
                 {
                     refLevel = level;
@@ -952,10 +956,9 @@ namespace MiraDor.Plumbing.Drainage
                 {
                     endLevel = index;
                 }
-                // The origin here is the first root pipe's ReferenceLevel, while
-                // GetCurrentElementNodeRefY uses the node's computed Level. The two agree only
-                // when those match.
-                if (((GetElementById(m_startingElementNode.Id) as Pipe).ReferenceLevel as Level).Name == temLevel.Name)
+                // The origin is the first root's computed Level, as in GetCurrentElementNodeRefY,
+                // so floor lines and pipes share one origin.
+                if (m_startingElementNode.Level.Name == temLevel.Name)
                 {
                     startLevel = index;
                 }
@@ -1373,9 +1376,8 @@ namespace MiraDor.Plumbing.Drainage
 						{
                             var c = connected.Owner as FamilyInstance;
 							// When the root connects to a 3-connector fitting, that branch is not
-							// followed. The cast to FamilyInstance assumes every element the root
-							// connects to is a family instance.
-							if (elementNode.Parent != null || c.MEPModel.ConnectorManager.Connectors.Size != 3)
+							// followed. A pipe joined straight to the root (base equipment) is.
+							if (elementNode.Parent != null || c == null || c.MEPModel.ConnectorManager.Connectors.Size != 3)
 							{
 								TreeNode node = new TreeNode(m_Doc,connected.Owner.Id);
 								//输入的节点是连接的另外一个连接件

@@ -1051,9 +1051,9 @@ namespace MiraDor.Plumbing.Sprinkling
                 {
                     currentElementeLevelNum = num;
                 }
-                // This uses the entry pipe's ReferenceLevel rather than the traversal's computed
-                // level. The two can differ, so floor lines and riser Y can drift apart.
-                if ((this.GetElementById(m_startingElementNode.Id) as Autodesk.Revit.DB.Plumbing.Pipe).ReferenceLevel.Name == nodeLevel.Name)
+                // The entry pipe's computed level is the origin, as in GetCurrentElementNodeRefY,
+                // so floor lines and riser Y share one origin.
+                if (m_startingElementNode.Level.Name == nodeLevel.Name)
                 {
                     startingElementeLevelNum = num;
                 }

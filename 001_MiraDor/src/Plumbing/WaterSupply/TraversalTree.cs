@@ -197,7 +197,7 @@ namespace MiraDor.Plumbing.WaterSupply
             {
                 //父节点
                 Pipe p = GetElementById(elementNode.Parent.Id) as Pipe;
-                if (p.Diameter == pipe.Diameter)
+                if (p != null && p.Diameter == pipe.Diameter)
                 {//父管径与本管径相等
                     if (elementNode.PipeType == elementNode.Parent.PipeType)
                     {//元素类型一致
@@ -298,7 +298,7 @@ namespace MiraDor.Plumbing.WaterSupply
                     elementNode.LinesEndPoint.Add(parentRefxyz);
                     Boolean isBottom = false; 
                     //判断立管高程是上升还是下降
-                    if (elementNode.Parent != null)
+                    if (elementNode.Parent != null && GetElementById(elementNode.Parent.Id) is Pipe)
                     {
                         LocationCurve parentlc = GetElementById(elementNode.Parent.Id) as Pipe == null ? null :
                             (GetElementById(elementNode.Parent.Id) as Pipe).Location as LocationCurve;
@@ -476,9 +476,9 @@ namespace MiraDor.Plumbing.WaterSupply
             else
             {//对于没有管道的节点进行单节点标记。
                 // For non-pipe nodes such as fittings, a node whose parent is a pipe is folded
-                // into the parent. A node with exactly one pipe child is marked to inherit from
-                // that child.
-                if (GetElementById(elementNode.Parent.Id) as Pipe != null)
+                // into the parent. A node with exactly one pipe child, the root among them, is
+                // marked to inherit from that child.
+                if (elementNode.Parent != null && GetElementById(elementNode.Parent.Id) as Pipe != null)
                 {
                     elementNode.PipeType = TreeNode.PipeObjectType.INHERIT_PARENT;
                 }
@@ -521,7 +521,8 @@ namespace MiraDor.Plumbing.WaterSupply
         /// <summary>
         /// Returns the row Y of the node's level relative to the starting pipe's level, found by
         /// name in the sorted list. For example, if the start is at index 1 and the node at index
-        /// 3, Y = (3 - 1) * 10 = 20. A level that is not found counts as index 0.
+        /// 3, Y = (3 - 1) * 10 = 20. A level that is not found, or a start that is no pipe,
+        /// counts as index 0.
         /// </summary>
         private double GetCurrentElementNodeRefY(TreeNode elementNode)
         {
@@ -539,7 +540,7 @@ namespace MiraDor.Plumbing.WaterSupply
                 {
                     p1 = p2;
                 }
-                if (start.ReferenceLevel.Name == l.Name)
+                if (start != null && start.ReferenceLevel.Name == l.Name)
                 {
                     n = p2;
                 }
@@ -566,7 +567,7 @@ namespace MiraDor.Plumbing.WaterSupply
                 {
                     p1 = p2;
                 }
-                if (start.ReferenceLevel.Name == l.Name)
+                if (start != null && start.ReferenceLevel.Name == l.Name)
                 {
                     n = p2;
                 }
