@@ -31,7 +31,7 @@ namespace Tests
             }))
                 result = new FamilyExplorer.Program().Execute(CommandData(SampleProject.Build()), ref message, new ElementSet());
 
-            Assert.False(File.Exists(@"..\Addins\Config.ini"));
+            Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(typeof(FormExplorer).Assembly.Location), @"..\Addins\Config.ini")));
             Assert.Equal(Environment.UserName, multiuser.LoginApplication.UserInfos);
             Assert.Equal("你没有库族的相关权限！", shown);
             Assert.Equal(Result.Succeeded, result);
@@ -84,14 +84,24 @@ namespace Tests
             }
             using (FormServer server = new FormServer())
             {
+                string shown = null;
                 using (Support.Answer(form =>
                 {
                     Support.Field<RadioButton>(form, "radioButton_Server").Checked = true;
                     Support.Field<TextBox>(form, "textBox_Ip").Text = "127.0.0.1";
+                    // A port that is no number is refused with a message, and the form stays open.
+                    Support.Field<TextBox>(form, "textBox_Port").Text = "";
+                    using (Support.Answer(box =>
+                    {
+                        shown = Support.Field<string>(box, "msgbox_text");
+                        box.Close();
+                    }))
+                        Support.Click(form, "button_OK");
                     Support.Field<TextBox>(form, "textBox_Port").Text = "18231";
                     Support.Click(form, "button_OK");
                 }))
                     server.ShowDialog();
+                Assert.Equal("请输入正确的端口号", shown);
                 Assert.Equal(2, server.mServerType);
                 Assert.Equal("127.0.0.1", server.mServerIp);
                 Assert.Equal(18231, server.mServerPort);

@@ -34,7 +34,8 @@ namespace FamilyExplorer
 		public	string	mServerIp;
 
 		/// <summary>
-		/// Parsed from textBox_Port on OK, even when the local server is chosen.
+		/// Parsed from textBox_Port on OK, even when the local server is chosen; 0 when the
+		/// local server is chosen and the text is no number.
 		/// </summary>
 		public	int		mServerPort;
 
@@ -325,8 +326,8 @@ namespace FamilyExplorer
 
 
 		/// <summary>
-		/// The port is parsed before the server type is checked. Non-numeric port text makes
-		/// Convert.ToInt32 throw FormatException before any field is set.
+		/// The port is parsed before the server type is checked. With the remote server chosen,
+		/// port text that is no number shows a message and keeps the form open.
 		/// </summary>
 		private void button_OK_Click(object sender, EventArgs e)
 
@@ -334,7 +335,15 @@ namespace FamilyExplorer
 
 			this.mServerIp = this.textBox_Ip.Text;
 
-			this.mServerPort = Convert.ToInt32(this.textBox_Port.Text);
+			if (!int.TryParse(this.textBox_Port.Text, out this.mServerPort) && this.radioButton_Server.Checked == true)
+
+			{
+
+				MessageBox.Show("请输入正确的端口号", "提示");
+
+				return;
+
+			}
 
 			if( this.radioButton_Local.Checked == true ){
 

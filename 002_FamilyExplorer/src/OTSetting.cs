@@ -17,7 +17,7 @@ internal class OTSetting
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetConfigFile()
     {
-        string value = "C:\\Users\\calrinix", str = "C:\\Users\\calrinix";
+        string value = "C:\\Users\\calrinix", str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
         value = System.Environment.GetEnvironmentVariable("USERNAME");
         OTSetting.mConfigFilePathShare = str + "\\Autodesk\\Revit\\Addins\\FamilyExplorer_Share.ini";
         return str + "\\Autodesk\\Revit\\Addins\\" + value + "_FamilyExplorer.ini";
@@ -26,7 +26,7 @@ internal class OTSetting
     // Initializes the static configuration file paths.
     static OTSetting()
     {
-        string value = "C:\\Users\\calrinix", str = "C:\\Users\\calrinix";
+        string value = "C:\\Users\\calrinix", str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
         value = System.Environment.GetEnvironmentVariable("USERNAME");
         OTSetting.mConfigFilePathShare = str + "\\Autodesk\\Revit\\Addins\\FamilyExplorer_Share.ini";
         OTSetting.mConfigFilePath = str + "\\Autodesk\\Revit\\Addins\\" + value + "_FamilyExplorer.ini";
@@ -36,24 +36,24 @@ internal class OTSetting
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void Write(string lpAppName, string lpKeyName, string lpString)
     {
-        if (lpKeyName.Contains("LastRecordTime) "))
+        if (lpKeyName.Contains("LastRecordTime"))
         {
             IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, OTSetting.promotionRecordFile);
         }
-        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, "C:\\Users\\calrinix\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
     }
     // Writes string into a section.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void Write(string lpAppName, string lpKeyName, string lpString, string fielName)
     {
-        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, "C:\\Users\\calrinix\\Autodesk\\Revit\\Addins\\" + fielName);
+        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + fielName);
     }
 
     // Writes string into a section.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void Write(string lpAppName, string lpKeyName, string lpString, bool share)
     {
-        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, "C:\\Users\\calrinix\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
         if (share)
         {
             IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, OTSetting.mConfigFilePathShare);
@@ -63,14 +63,14 @@ internal class OTSetting
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string Read(string lpAppName, string lpKeyName, string lpDefault, int nSize)
     {
-        if (lpKeyName.Contains("LastRecordTime) "))
+        if (lpKeyName.Contains("LastRecordTime"))
         {
             StringBuilder pString = new StringBuilder(nSize);
             IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, OTSetting.promotionRecordFile);
             return pString.ToString();
         }
         StringBuilder pString_ = new StringBuilder(nSize);
-        IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString_, nSize, "C:\\Users\\calrinix\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+        IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString_, nSize, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
         return pString_.ToString();
     }
     // Read string from a section.
@@ -78,7 +78,7 @@ internal class OTSetting
     public static string Read(string lpAppName, string lpKeyName, string lpDefault, int nSize, string fileName)
     {
         StringBuilder pString = new StringBuilder(nSize);
-        IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, "C:\\Users\\calrinix\\Autodesk\\Revit\\Addins\\" + fileName);
+        IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + fileName);
         return pString.ToString();
     }
     // Read string from a section.
@@ -88,7 +88,7 @@ internal class OTSetting
         if (!share)
         {
             StringBuilder pString = new StringBuilder(nSize);
-            IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, "C:\\Users\\calrinix\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+            IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
             return pString.ToString();
         }
         StringBuilder pString_ = new StringBuilder(nSize);

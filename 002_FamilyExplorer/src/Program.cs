@@ -32,9 +32,9 @@ namespace FamilyExplorer
                 multiuser.LoginApplication loginApp = new multiuser.LoginApplication();
 
             }
-            // This relative path resolves against the process's current directory, not the
-            // add-in's folder.
-            if (File.Exists(@"..\Addins\Config.ini"))
+            // This relative path resolves against the add-in's folder, not the process's current
+            // directory.
+            if (File.Exists(Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), @"..\Addins\Config.ini")))
             {
                 using (FormExplorer explorer = new FormExplorer())
                 {
