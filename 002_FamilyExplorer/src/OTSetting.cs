@@ -40,7 +40,7 @@ internal class OTSetting
         {
             IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, OTSetting.promotionRecordFile);
         }
-        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, OTSetting.mConfigFilePath);
     }
     // Writes string into a section.
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -53,7 +53,7 @@ internal class OTSetting
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void Write(string lpAppName, string lpKeyName, string lpString, bool share)
     {
-        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+        IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, OTSetting.mConfigFilePath);
         if (share)
         {
             IniAccess.WritePrivateProfileString(lpAppName, lpKeyName, lpString, OTSetting.mConfigFilePathShare);
@@ -70,7 +70,7 @@ internal class OTSetting
             return pString.ToString();
         }
         StringBuilder pString_ = new StringBuilder(nSize);
-        IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString_, nSize, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+        IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString_, nSize, OTSetting.mConfigFilePath);
         return pString_.ToString();
     }
     // Read string from a section.
@@ -88,7 +88,7 @@ internal class OTSetting
         if (!share)
         {
             StringBuilder pString = new StringBuilder(nSize);
-            IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "\\Autodesk\\Revit\\Addins\\" + System.Environment.GetEnvironmentVariable("USERNAME") + "_FamilyExplorer.ini");
+            IniAccess.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, pString, nSize, OTSetting.mConfigFilePath);
             return pString.ToString();
         }
         StringBuilder pString_ = new StringBuilder(nSize);
