@@ -41,7 +41,7 @@ namespace InstallGLSKM
         private void InstallRevit()
         {
             //RevitKM.dll
-            string appDlllName = "RevitKM.dll"; //视你具体的项目而定
+            string appDllName = "RevitKM.dll"; //视你具体的项目而定
             //1BrirodorRevitKM.addin
             string addName = "1BrirodorRevitKM.addin";
 
@@ -57,34 +57,32 @@ namespace InstallGLSKM
             string installTargetPath = Path.GetDirectoryName(appPath);
             installTargetPath = Directory.GetParent(installTargetPath).FullName;
 
-            RevitAddInManifest revitAddInMenifeataddIn = null;
-            IList<RevitAddInCommand> commands = null;
+            RevitAddInManifest revitAddInManifest = null;
             IList<RevitAddInApplication> applications = null;
             string strCommonAppDatadir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
             if (is2011Install)
             {
-                revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\2011\\" + addName);
-                commands = revitAddInMenifeataddIn.AddInCommands;
-                applications = revitAddInMenifeataddIn.AddInApplications;
-                foreach (RevitAddInApplication application in applications) application.Assembly = installTargetPath + "\\2011\\" + appDlllName;
-                revitAddInMenifeataddIn.Save();            
+                revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\2011\\" + addName);
+                applications = revitAddInManifest.AddInApplications;
+                foreach (RevitAddInApplication application in applications) application.Assembly = installTargetPath + "\\2011\\" + appDllName;
+                revitAddInManifest.Save();            
             }
 
             if (is2012Install)
             {
-                revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\2012\\" + addName);
-                applications = revitAddInMenifeataddIn.AddInApplications;
-                foreach (RevitAddInApplication application in applications) application.Assembly = installTargetPath + "\\2012\\" + appDlllName;
-                revitAddInMenifeataddIn.Save();            
+                revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\2012\\" + addName);
+                applications = revitAddInManifest.AddInApplications;
+                foreach (RevitAddInApplication application in applications) application.Assembly = installTargetPath + "\\2012\\" + appDllName;
+                revitAddInManifest.Save();            
             }
 
             if (is2013Install)
             {
-                revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\2013\\" + addName);
-                applications = revitAddInMenifeataddIn.AddInApplications;
-                foreach (RevitAddInApplication application in applications) application.Assembly = installTargetPath + "\\2013\\" + appDlllName;
-                revitAddInMenifeataddIn.Save();
+                revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(strCommonAppDatadir + "\\Autodesk\\Revit\\Addins\\2013\\" + addName);
+                applications = revitAddInManifest.AddInApplications;
+                foreach (RevitAddInApplication application in applications) application.Assembly = installTargetPath + "\\2013\\" + appDllName;
+                revitAddInManifest.Save();
             }
 
             //Install 2014~2017
@@ -94,11 +92,11 @@ namespace InstallGLSKM
 
                 if (System.IO.File.Exists(fileName))
                 {
-                    revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(fileName);
-                    applications = revitAddInMenifeataddIn.AddInApplications;
+                    revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(fileName);
+                    applications = revitAddInManifest.AddInApplications;
                     foreach (RevitAddInApplication application in applications)
-                        application.Assembly = installTargetPath + "\\2014\\" + appDlllName;
-                    revitAddInMenifeataddIn.Save();
+                        application.Assembly = installTargetPath + "\\2014\\" + appDllName;
+                    revitAddInManifest.Save();
                 }
 
             }
@@ -109,11 +107,11 @@ namespace InstallGLSKM
 
                 if (System.IO.File.Exists(fileName))
                 {
-                    revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(fileName);
-                    applications = revitAddInMenifeataddIn.AddInApplications;
+                    revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(fileName);
+                    applications = revitAddInManifest.AddInApplications;
                     foreach (RevitAddInApplication application in applications)
-                        application.Assembly = installTargetPath + "\\2015\\" + appDlllName;
-                    revitAddInMenifeataddIn.Save();
+                        application.Assembly = installTargetPath + "\\2015\\" + appDllName;
+                    revitAddInManifest.Save();
                 }
 
             }
@@ -124,11 +122,11 @@ namespace InstallGLSKM
 
                 if (System.IO.File.Exists(fileName))
                 {
-                    revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(fileName);
-                    applications = revitAddInMenifeataddIn.AddInApplications;
+                    revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(fileName);
+                    applications = revitAddInManifest.AddInApplications;
                     foreach (RevitAddInApplication application in applications)
-                        application.Assembly = installTargetPath + "\\2016\\" + appDlllName;
-                    revitAddInMenifeataddIn.Save();
+                        application.Assembly = installTargetPath + "\\2016\\" + appDllName;
+                    revitAddInManifest.Save();
                 }
 
             }
@@ -139,11 +137,11 @@ namespace InstallGLSKM
 
                 if (System.IO.File.Exists(fileName))
                 {
-                    revitAddInMenifeataddIn = AddInManifestUtility.GetRevitAddInManifest(fileName);
-                    applications = revitAddInMenifeataddIn.AddInApplications;
+                    revitAddInManifest = AddInManifestUtility.GetRevitAddInManifest(fileName);
+                    applications = revitAddInManifest.AddInApplications;
                     foreach (RevitAddInApplication application in applications)
-                        application.Assembly = installTargetPath + "\\2017\\" + appDlllName;
-                    revitAddInMenifeataddIn.Save();
+                        application.Assembly = installTargetPath + "\\2017\\" + appDllName;
+                    revitAddInManifest.Save();
                 }
 
             }

@@ -1,6 +1,6 @@
 // Stand-in for Autodesk.RevitAddIns, Revit's add-in manifest utility, which can't be had here. It
-// reads a .addin manifest file (its RevitAddIns/AddIn elements, Type="Application" or "Command",
-// with their Assembly) and writes the changes back to the same file on Save. Only the members that
+// reads a .addin manifest file (its RevitAddIns/AddIn elements of Type="Application", with their
+// Assembly) and writes the changes back to the same file on Save. Only the members that
 // InstallGLSKM calls are here.
 using System.Collections.Generic;
 using System.IO;
@@ -27,11 +27,9 @@ namespace Autodesk.RevitAddIns
             this.path = path;
             using (Stream stream = File.OpenRead(path))
                 document = XDocument.Load(stream);
-            AddInCommands = AddIns("Command").Select(e => new RevitAddInCommand(e)).ToList();
             AddInApplications = AddIns("Application").Select(e => new RevitAddInApplication(e)).ToList();
         }
 
-        public IList<RevitAddInCommand> AddInCommands { get; }
         public IList<RevitAddInApplication> AddInApplications { get; }
 
         public void Save()
@@ -57,11 +55,6 @@ namespace Autodesk.RevitAddIns
             get { return (string)element.Element("Assembly"); }
             set { element.SetElementValue("Assembly", value); }
         }
-    }
-
-    public class RevitAddInCommand : RevitAddInItem
-    {
-        internal RevitAddInCommand(XElement element) : base(element) { }
     }
 
     public class RevitAddInApplication : RevitAddInItem
