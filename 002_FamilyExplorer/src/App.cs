@@ -30,17 +30,15 @@ namespace FamilyExplorer
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void ShowMainForm2()
+        public static void ShowMainForm()
         {
-            FormExplorer mainForm = App.MainForm;
-            if (mainForm == null)
+            if (App.MainForm == null)
             {
                 App.MainForm = new FormExplorer();
-                FormExplorer mainForm2 = App.MainForm;
 
                 Application.EnableVisualStyles();
                 Application.DoEvents();
-                mainForm2.ShowDialog().ToString();
+                App.MainForm.ShowDialog();
             }
             else
             {

@@ -40,7 +40,7 @@ namespace FamilyExplorer
                 {
 
                     // The explorer needs the Revit application before ShowDialog.
-                    explorer.ReceiveAppCosole(commandData.Application);
+                    explorer.ReceiveApplication(commandData.Application);
 
                     explorer.ShowDialog();
 
@@ -99,8 +99,8 @@ namespace FamilyExplorer
                 throw new ArgumentNullException();
             }
 
-            // The Revit API returns the ids of every element removed, including dependent ones.
-            ICollection<ElementId> alreadyDeletedSet = document.Delete(elementId);
+            // Revit also deletes the elements that depend on this one.
+            document.Delete(elementId);
 
            
         }
