@@ -43,7 +43,7 @@ namespace Tests
             Document doc = SampleProject.Build();
             using (FormExplorer explorer = new FormExplorer())
             {
-                explorer.ReceiveAppCosole(new UIApplication(doc));
+                explorer.ReceiveApplication(new UIApplication(doc));
                 ListView list = (ListView)explorer.Controls.Find("listView_Family", false).Single();
                 Assert.Equal(doc.Elements.OfType<Family>().Select(f => f.Name), list.Items.Cast<ListViewItem>().Select(i => i.Text));
                 Assert.Equal(doc.Elements.OfType<Family>().First().Id.IntegerValue.ToString(), list.Items[0].Name);

@@ -36,7 +36,7 @@ namespace FamilyExplorer
         /// Keeps the Revit application for the rest of the program and lists the families of its
         /// active document.
         /// </summary>
-        public void ReceiveAppCosole(UIApplication app)
+        public void ReceiveApplication(UIApplication app)
         {
             FamliyFileHelper.revitUIApp = app;
             this.listView_Family.Items.Clear();

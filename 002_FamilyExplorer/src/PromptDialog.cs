@@ -149,7 +149,7 @@ namespace FamilyExplorer
 
 			this.button_OK.Text = "确定";
 
-			this.button_OK.Click += new System.EventHandler(this.button1_Click);
+			this.button_OK.Click += new System.EventHandler(this.button_OK_Click);
 
 			// 
 
@@ -233,7 +233,7 @@ namespace FamilyExplorer
 		/// Sets OK and closes even when the text is empty; CheckValidity only marks the box.
 		/// Callers should check KeyWords themselves.
 		/// </summary>
-		private void button1_Click(object sender, EventArgs e)
+		private void button_OK_Click(object sender, EventArgs e)
 
 		{
 

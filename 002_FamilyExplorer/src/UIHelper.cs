@@ -31,7 +31,7 @@ namespace FamilyExplorer
             {
                 int wParam = 0;
                 int lParam = x | y << 16;
-                UIHelper.SendMessage(lst.Handle.ToInt32(), 4149, wParam, lParam);
+                UIHelper.SendMessage(lst.Handle.ToInt32(), LVM_SETICONSPACING, wParam, lParam);
             }
         }
     }
