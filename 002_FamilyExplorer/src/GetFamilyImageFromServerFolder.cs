@@ -33,14 +33,14 @@ namespace FamilyExplorer
         {
             try
             {
-                double istp = (double)this.WS_Helper.isTaskPending();
+                double pendingTasks = (double)this.WS_Helper.isTaskPending();
 
                 // Rounds log2 of the count. For example, 8 pending gives 3.
-                int istart2 = (int)(Math.Log(istp, 2.0) + 0.5);
-				double istop2 = (double)(istart2 + 1);
-				// The loop always runs exactly once, with i = istart2. For 8 pending that is
+                int istart = (int)(Math.Log(pendingTasks, 2.0) + 0.5);
+				double istop = istart + 1;
+				// The loop always runs exactly once, with i = istart. For 8 pending that is
 				// 2^3*33 = 264 ms.
-				for (double i = (double)istart2; i < istop2; i += 1.0)
+				for (double i = istart; i < istop; i += 1.0)
 				{
 					Thread.Sleep((int)(Math.Pow(2.0, i) * 33.0 + 0.5));
 				}
@@ -67,16 +67,15 @@ namespace FamilyExplorer
             finally
 
             {
-				double istop3 = 15.0;
                 // i takes the values 15, 30 and 45, giving three 1 s sleeps. With the line after,
                 // that totals 4 s.
-                for (double i = 15.0; i < 60.0; i += istop3 )
+                for (double i = 15.0; i < 60.0; i += 15.0)
 
                 {
 					Thread.Sleep(1000);
                 }
 
-                Thread.Sleep(0x3e8);
+                Thread.Sleep(1000);
 
             }
         }

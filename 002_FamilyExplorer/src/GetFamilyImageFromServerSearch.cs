@@ -32,13 +32,13 @@ namespace FamilyExplorer
             try
             {
 
-                double istp = (double)this.WS_Helper.isTaskPending();
+                double pendingTasks = (double)this.WS_Helper.isTaskPending();
 
                 // Rounded log2 of the pending count. For example, 16 gives 4, and the loop below
                 // sleeps 16*33 = 528 ms once.
-                int istart = (int)(Math.Log(istp, 2.0) + 0.5);
-				double istop = (double)(istart + 1);
-				for (double i = (double)istart; i < istop; i += 1.0)
+                int istart = (int)(Math.Log(pendingTasks, 2.0) + 0.5);
+				double istop = istart + 1;
+				for (double i = istart; i < istop; i += 1.0)
 				{
 					Thread.Sleep((int)(Math.Pow(2.0, i) * 33.0 + 0.5));
 				}
@@ -54,19 +54,16 @@ namespace FamilyExplorer
 
                     "线上素材管理");
 
-                // 0x434 is 1076 ms.
-                Thread.Sleep(0x434);
+                Thread.Sleep(1076);
 
             }
 
             finally
 
             {
-                double istop3 = 15.0;
-
-                // i takes the values 20 and 35, giving two 1 s sleeps. With the 0x3e8 (1000 ms)
-                // sleep after, that totals 3 s.
-                for (double i = 20.0; i < 40.0; i += istop3)
+                // i takes the values 20 and 35, giving two 1 s sleeps. With the 1000 ms sleep
+                // after, that totals 3 s.
+                for (double i = 20.0; i < 40.0; i += 15.0)
 
                 {
 
@@ -74,7 +71,7 @@ namespace FamilyExplorer
 
                 }
 
-                Thread.Sleep(0x3e8);
+                Thread.Sleep(1000);
 
             }
         }
