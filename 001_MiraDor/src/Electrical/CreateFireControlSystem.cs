@@ -45,7 +45,7 @@ namespace MiraDor.Electrical
             Autodesk.Revit.DB.Units curDocUnits = m_Doc.GetUnits();
             // If the length format options cannot be read, layout falls back to decimal feet.
             // Every layout number below is in these display units and is converted with
-            // Unit.CovertToAPI only when placed.
+            // Unit.ConvertToAPI only when placed.
             try
             {
                 FormatOptions fo = curDocUnits.GetFormatOptions(ut);
@@ -338,7 +338,7 @@ namespace MiraDor.Electrical
                                 tmpY = posY;
                                 lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                                 CreaetFamilyInstance("电气-广播模块-图例", new XYZ(broadModuleX, tmpY + 4, 0));
-                                (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(broadModuleX,dut),Unit.CovertToAPI(tmpY-4,dut),0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),  Unit.CovertToAPI(10,dut), 
+                                (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(broadModuleX,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,1.ToString());
 
                                 posX = broadModuleX + 4.1;
@@ -357,7 +357,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-消防广播-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX,dut),Unit.CovertToAPI(tmpY-8,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-8,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireBroadCastBox.Size.ToString());
                             // The broadcast column takes only 10 extra units, not the usual 20.
                             deviceX += 10;
@@ -379,7 +379,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-消防报警电话-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX,dut),Unit.CovertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireTelCradle.Size.ToString());
                             // telX moves past this column, so a following button branch knows a
                             // phone was already drawn.
@@ -412,7 +412,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-带电话插孔手动报警按钮-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX,dut),Unit.CovertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,hand.Size.ToString());
                             telX = tmpX + 10;
                             deviceX += 20;
@@ -426,7 +426,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-消火栓启泵按钮-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX,dut),Unit.CovertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireButtonBox.Size.ToString());
                             deviceX += 20;
                         }
@@ -446,7 +446,7 @@ namespace MiraDor.Electrical
                             tmpX = posX;
                             lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-声光报警器-图例", new XYZ(deviceX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(deviceX,dut),Unit.CovertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,firewarmApparatus.Size.ToString());
                             deviceX += 20;
                         }
@@ -459,7 +459,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-烟感探测器-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX,dut),Unit.CovertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireSmokeBox.Size.ToString());
                             deviceX += 20;
                         }
@@ -473,7 +473,7 @@ namespace MiraDor.Electrical
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
                             CreaetFamilyInstance("电气-烟温复合探测器-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX,dut),Unit.CovertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireUnionBox.Size.ToString());
                             deviceX += 20;
                         }
@@ -502,7 +502,7 @@ namespace MiraDor.Electrical
                             tmpX = posX;
                             lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreaetFamilyInstance("电气-输入输出模块-图例", new XYZ(deviceX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(deviceX+8,dut),Unit.CovertToAPI(tmpY-4,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,1.ToString());
                             if (elTmp != null)
                             {
@@ -519,7 +519,7 @@ namespace MiraDor.Electrical
 
                                 CreaetFamilyInstance(tmpFamily, new XYZ(deviceX, tmpY - 10, 0));
 
-                                (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(deviceX+8,dut),Unit.CovertToAPI(tmpY-5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                                (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 														Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fi.Name);
                             }
                             // Each IO module takes its own 20-unit column and is labelled with a
@@ -540,7 +540,7 @@ namespace MiraDor.Electrical
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
                             CreaetFamilyInstance("电气-信号隔离器-图例", new XYZ(tmpX + 4, tmpY + 4, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(tmpX+10,dut),Unit.CovertToAPI(tmpY - 2,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(tmpX+10,dut),Unit.ConvertToAPI(tmpY - 2,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireIsolation.Size.ToString());
                             posX = tmpX + 8;
                         }
@@ -563,7 +563,7 @@ namespace MiraDor.Electrical
 
                         // 增加接线盒图例
                         CreaetFamilyInstance("电气-接线箱-图例", new XYZ(baseLinePosX - 10, tmpN + 55, 0));
-                        (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(baseLinePosX-50,dut),Unit.CovertToAPI(tmpN+15,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                        (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(baseLinePosX-50,dut),Unit.ConvertToAPI(tmpN+15,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,"JXX");
 
                         nIndex++;
@@ -614,7 +614,7 @@ namespace MiraDor.Electrical
                         tmpX = maxX;
                         lineFireLine.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, posY, 0));
 
-                        (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(posX+5,dut),Unit.CovertToAPI(posY+5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.CovertToAPI(10,dut), 
+                        (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX+5,dut),Unit.ConvertToAPI(posY+5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,levelName);
                         index++;
                     }
@@ -731,7 +731,7 @@ namespace MiraDor.Electrical
                 }
                 // Coordinates arrive in display units and are converted. Z is always 0 for these
                 // view-based detail items.
-                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.CovertToAPI(Coordinate.X,dut),Unit.CovertToAPI(Coordinate.Y,dut),0), fsCableTray, m_Doc.ActiveView);
+                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X,dut),Unit.ConvertToAPI(Coordinate.Y,dut),0), fsCableTray, m_Doc.ActiveView);
             }
             catch (Exception)
             {

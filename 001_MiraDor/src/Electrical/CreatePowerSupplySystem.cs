@@ -115,7 +115,7 @@ namespace MiraDor.Electrical
 
         /// <summary>
         /// Draws the vertical table for each board, side by side from x = 0. All coordinates are in
-        /// display units and are converted with Unit.CovertToAPI when placed. Every board gets six
+        /// display units and are converted with Unit.ConvertToAPI when placed. Every board gets six
         /// rows of height 6, a 23-wide header column, and one column per circuit, reserve or SPD.
         /// </summary>
         private Result CreateVerticalSystem(IList<Autodesk.Revit.DB.Element> PannelElements)
@@ -206,7 +206,7 @@ namespace MiraDor.Electrical
                         };
                         foreach (string s in order)
                         {
-                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_CENTER, s);
                             y = y + GridHeight;
                         }
@@ -233,10 +233,10 @@ namespace MiraDor.Electrical
                         {
                             x = x1 + (ESysWidth / 2);
                             y = GridHeight + 4;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                         Unit.CovertToAPI(ESysWidth + 10, dut), TextAlignFlags.TEF_ALIGN_CENTER, es.LoadName);
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                         Unit.ConvertToAPI(ESysWidth + 10, dut), TextAlignFlags.TEF_ALIGN_CENTER, es.LoadName);
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "0.8");
                             y += GridHeight;
                             string Phase = null;
@@ -278,13 +278,13 @@ namespace MiraDor.Electrical
                             // phase. The power still goes into the phase totals computed above.
                             if (type == ElectricalPhase.SinglePhase) Phase = "详上级";
                             CompPower /= 1000;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, Phase);
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                 0.1, TextAlignFlags.TEF_ALIGN_CENTER, CompPower.ToString("f2"));
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, es.Name);
                             x1 += ESysWidth;
                             x2 = x1;//用于记录线的终点X坐标
@@ -339,11 +339,11 @@ namespace MiraDor.Electrical
                             }
                             // A base vector of (0,1,0) writes these notes upward, along the
                             // vertical outlet line.
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX, dut), Unit.CovertToAPI(CurrentKXY, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX, dut), Unit.ConvertToAPI(CurrentKXY, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_RIGHT, strWire);
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX + 2, dut), Unit.CovertToAPI(CurrentKXY, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX + 2, dut), Unit.ConvertToAPI(CurrentKXY, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_RIGHT, strTube);
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX + 2, dut), Unit.CovertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX + 2, dut), Unit.ConvertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_RIGHT, Kind);
                             x3 += ESysWidth;
                             x4 = x3;
@@ -384,16 +384,16 @@ namespace MiraDor.Electrical
                             }
                             x = x1 + (ESysWidth / 2);
                             y = GridHeight + 4;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "单相预留");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "0.8");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, sPhase);
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                 0.1, TextAlignFlags.TEF_ALIGN_CENTER, fSinglePhaseReserved.ToString("f2"));
                             y += GridHeight;
                             x1 += ESysWidth;
@@ -420,7 +420,7 @@ namespace MiraDor.Electrical
                             //绘制支路导线字段
                             double CurrentKXX = x3 - 1;
                             double CurrentKXY = y3 + 25;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX + 2, dut), Unit.CovertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX + 2, dut), Unit.ConvertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_RIGHT, Kind);
                             x3 += ESysWidth;
                             x4 = x3;
@@ -433,16 +433,16 @@ namespace MiraDor.Electrical
                             string sPhase = "L1,L2,L3";
                             x = x1 + (ESysWidth / 2);
                             y = GridHeight + 4;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "三相预留");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "0.8");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, sPhase);
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                 0.1, TextAlignFlags.TEF_ALIGN_CENTER, fTriPhaseReserved.ToString("f2"));
                             y += GridHeight;
                             x1 += ESysWidth;
@@ -468,7 +468,7 @@ namespace MiraDor.Electrical
                             double CurrentKXX = x3 - 1;
                             double CurrentKXY = y3 + 25;
                           
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX + 2, dut), Unit.CovertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX + 2, dut), Unit.ConvertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_RIGHT, Kind);
                             x3 += ESysWidth;
                             x4 = x3;
@@ -480,19 +480,19 @@ namespace MiraDor.Electrical
                         {
                             x = x1 + (ESysWidth / 2);
                             y = GridHeight + 4;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "浪涌保护");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "3P+N");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "40KA");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "385V");
                             y += GridHeight;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "OVR");
                             y += GridHeight;
                             x1 += ESysWidth;
@@ -516,14 +516,14 @@ namespace MiraDor.Electrical
                             CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 - 1, 0));
                             double CurrentKXX = x3 - 1;
                             double CurrentKXY = y3 + 25;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX + 4, dut), Unit.CovertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX + 4, dut), Unit.ConvertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_RIGHT, "RL6-63 32A\n  40A/4P");
                             OutletLine.Append(new XYZ(x3, y4 - 10, 0), new XYZ(x3 + 15, y4 - 10, 0));//绘制出线线条
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x3 + 4, dut), Unit.CovertToAPI(y4 - 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x3 + 4, dut), Unit.ConvertToAPI(y4 - 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_LEFT, "BV-1X16");
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x3 + 4, dut), Unit.CovertToAPI(y4 - 11, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x3 + 4, dut), Unit.ConvertToAPI(y4 - 11, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_TOP | TextAlignFlags.TEF_ALIGN_LEFT, "PC20 WE");
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x3 + 4, dut), Unit.CovertToAPI(y4 - 15, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x3 + 4, dut), Unit.ConvertToAPI(y4 - 15, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "接LEB");
 
                             x3 += ESysWidth;
@@ -557,7 +557,7 @@ namespace MiraDor.Electrical
                         // them at 45.5.
                         x = CurrentX + 23 + (ESysWidth * nElecSysCount / 2);
                         y = CurrentY + 4;
-                        tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                        tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, fPanel.Name);
                         //绘制配电箱母线
                         BusLine.Append(new XYZ(CurrentX + 23 + 1, y6, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount) - 1, y6, 0));
@@ -577,19 +577,19 @@ namespace MiraDor.Electrical
                             OutletLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 4.5, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 2, y6 + 5 + 4.5, 0));//绘制出线线条
                             OutletLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 4.5, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 15, 0));//绘制出线线条
                             CreaetFamilyInstance("消防IO模块", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 15 + 5, 0));
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.CovertToAPI(y6 + 12, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 12, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125/YO\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                         }
                         else
                         {
                             CreaetFamilyInstance("微型断路器图例", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 10, 0));
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.CovertToAPI(y6 + 12, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 12, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                         }
                         //干线导线
                         string strHandLine = GetTrunkWireType(type, CompPowerS * 1000, p);
-                        tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.CovertToAPI(y6 + 5 + 15 - 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                           Unit.CovertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_TOP | TextAlignFlags.TEF_ALIGN_LEFT, strHandLine);
+                        tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 5 + 15 - 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                           Unit.ConvertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_TOP | TextAlignFlags.TEF_ALIGN_LEFT, strHandLine);
                         TextLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 15, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + (strHandLine.Length * 2), y6 + 5 + 15, 0));
                         TextLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 1, y6 + 5 + 15 + 1, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, y6 + 5 + 15 - 1, 0));
                         // When the board has more connected systems than it supplies, the extra
@@ -609,8 +609,8 @@ namespace MiraDor.Electrical
                                     SinglePhaseCurrent = es.ApparentCurrent;
                                 }
                             }
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.CovertToAPI(y6 + 5 + 15 + 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                                  Unit.CovertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_LEFT, strElecSysName + "/" + strPanelName);
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 5 + 15 + 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                  Unit.ConvertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_LEFT, strElecSysName + "/" + strPanelName);
                         }
                         string[] CalcWord ={"Pe=",
                                  CompPowerS.ToString("f2"),
@@ -625,12 +625,12 @@ namespace MiraDor.Electrical
                         // frame.
                         if (ESysWidth * nElecSysCount / 2 > 10)
                         {
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 23 + 1, dut), Unit.CovertToAPI(CurrentY + (y6 + 5 + 10 - 2), dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + 1, dut), Unit.ConvertToAPI(CurrentY + (y6 + 5 + 10 - 2), dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
                         }
                         else
                         {
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 5, dut), Unit.CovertToAPI(CurrentY + (y6 + 5 + 10 - 2), dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 5, dut), Unit.ConvertToAPI(CurrentY + (y6 + 5 + 10 - 2), dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
                         }
                         x1 = CurrentX+23;
@@ -759,17 +759,17 @@ namespace MiraDor.Electrical
                             x = x1 + 25;
                             y = y1 + 6;
                             BlockLine.Append(new XYZ(x1, y1, 0), new XYZ(x2, y2, 0));
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "进线电缆");
                             x = x1 + 50 + 8;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "安装方式");
                             y1 -= 8;
                             y2 = y1;
                             BlockLine.Append(new XYZ(x1, y1, 0), new XYZ(x2, y2, 0));
                             y -= 8;
                             x = x1 + 50 + 8;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_CENTER, "嵌墙安装");
                             x1 = CurrentX + 15 + 50;
                             y1 = CurrentY - 8;
@@ -834,7 +834,7 @@ namespace MiraDor.Electrical
                                 }
                                 if (type == ElectricalPhase.SinglePhase) Phase = "详上级";
                                 CompPower /= 1000;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, Phase);
                                 //绘制开关
                                 string Kind = "S201-C10";
@@ -851,10 +851,10 @@ namespace MiraDor.Electrical
                                 }
                                 CreaetFamilyInstance(FamilyName, new XYZ(Bx, By, 0));
                                 x = Bx - 5;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                             Unit.CovertToAPI(Kind.Length * 4, dut), TextAlignFlags.TEF_ALIGN_LEFT, Kind);
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                             Unit.ConvertToAPI(Kind.Length * 4, dut), TextAlignFlags.TEF_ALIGN_LEFT, Kind);
                                 x = Cx + 30;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, es.Name);
                                 //绘制导线
                                 x += 10;
@@ -873,11 +873,11 @@ namespace MiraDor.Electrical
                                     strTube = GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.BRANCH_TUBE_TYPE, p) + "25" + GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.BRANCH_LAY_TYPE, p);
                                 }
                                 strWire = strWire + "  " + strTube;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentKXX, dut), Unit.CovertToAPI(CurrentKXY, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX, dut), Unit.ConvertToAPI(CurrentKXY, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.15, TextAlignFlags.TEF_ALIGN_LEFT, strWire);
                                 x = Dx + 2;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                                 Unit.CovertToAPI(ESysWidth + 20, dut), TextAlignFlags.TEF_ALIGN_LEFT, es.LoadName);
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                 Unit.ConvertToAPI(ESysWidth + 20, dut), TextAlignFlags.TEF_ALIGN_LEFT, es.LoadName);
                                 OutletLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));//绘制出线线条
                                 OutletLine.Append(new XYZ(Cx, Ay, 0), new XYZ(Dx, By, 0));//绘制出线线条
                                 // Each circuit moves both ends of the row 10 units down.
@@ -896,7 +896,7 @@ namespace MiraDor.Electrical
                             {
                                 x = Ax + 3;
                                 y = Ay + 5;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                          0.1, TextAlignFlags.TEF_ALIGN_LEFT, "L1L2L3");
                                 //绘制开关
                                 string Kind = "S204-C40";
@@ -904,13 +904,13 @@ namespace MiraDor.Electrical
                                 FamilyName = "微型断路器图例-横向";
                                 CreaetFamilyInstance(FamilyName, new XYZ(Bx, By, 0));
                                 x = Bx - 5;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                             Unit.CovertToAPI(Kind.Length * 4, dut), TextAlignFlags.TEF_ALIGN_LEFT, Kind);
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                             Unit.ConvertToAPI(Kind.Length * 4, dut), TextAlignFlags.TEF_ALIGN_LEFT, Kind);
                                 x = Cx + 10;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y + 3, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y + 3, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, "OVR RL6-63\n  40A/4P");
                                 x = x + 35;
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y - 3, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y - 3, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_CENTER, "浪涌保护");
                                 OutletLine.Append(new XYZ(Ax, CurrentY+Ay, 0), new XYZ(Bx, By, 0));//绘制出线线条
                                 OutletLine.Append(new XYZ(Cx, Ay, 0), new XYZ(Cx+15, By, 0));//绘制出线线条
@@ -929,7 +929,7 @@ namespace MiraDor.Electrical
                             BlockLine.Append(new XYZ(x1, y1, 0), new XYZ(x2, y2, 0));
                             x = CurrentX + 7.5;
                             y = y1 + 5;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, fPanel.Name);
                             
                             //绘制配电箱电流等信息
@@ -946,8 +946,8 @@ namespace MiraDor.Electrical
                             y = CurrentY - 24 + 6;
                             //绘制干线导线
                             string strHandLine = GetTrunkWireType(type, CompPowerS * 1000, p);
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                               Unit.CovertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_CENTER, strHandLine);
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                               Unit.ConvertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_CENTER, strHandLine);
 
                             //绘制开关
                             x1 = CurrentX + 15 + 15;
@@ -971,14 +971,14 @@ namespace MiraDor.Electrical
                                 x1 = x1 + 5;
                                 OutletLine.Append(new XYZ(x1, y1, 0), new XYZ(x1, y2, 0));
                                 CreaetFamilyInstance("消防IO模块", new XYZ(x1, y2, 0));
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x1 - 2, dut), Unit.CovertToAPI(y2 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x1 - 2, dut), Unit.ConvertToAPI(y2 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, TempString);
                                 Mx = y2 + 10;
                             }
                             else
                             {
                                 CreaetFamilyInstance("微型断路器图例-横向", new XYZ(x1, y1, 0));
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x1 + 2, dut), Unit.CovertToAPI(y1 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x1 + 2, dut), Unit.ConvertToAPI(y1 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                                 // Without IO, Mx is simply the bottom of the circuit rows.
                                 Mx = CurrentY - 24 - 10 - (10 * nElecSysCount);
@@ -1001,12 +1001,12 @@ namespace MiraDor.Electrical
                             // right.
                             if ((10.0 * nElecSysCount / 2) > 20)
                             {
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 15+15, dut), Unit.CovertToAPI(y1 + (10.0 * nElecSysCount / 2) + 4, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 15+15, dut), Unit.ConvertToAPI(y1 + (10.0 * nElecSysCount / 2) + 4, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
                             }
                             else
                             {
-                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(CurrentX + 15 + 70, dut), Unit.CovertToAPI(CurrentY -8-2, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                                tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 15 + 70, dut), Unit.ConvertToAPI(CurrentY -8-2, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
                             }
 
@@ -1054,12 +1054,12 @@ namespace MiraDor.Electrical
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             x = CurrentX + 7.5;
                             y = CurrentY - 8 + 5;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, "箱子编号");
                             // "系统图" is centred across the frame's width, excluding the 15-wide
                             // name strip.
                             x = CurrentX + (ESysPower + 10 - 15 - CurrentX) / 2;
-                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(x, dut), Unit.CovertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
+                            tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, "系统图");
                             #endregion
                             BlockLine.Draw();
@@ -1271,7 +1271,7 @@ namespace MiraDor.Electrical
                     tempfs.Activate();
                 }
                 //此处将单位转化成内置英尺后进行放置
-                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.CovertToAPI(Coordinate.X, dut), Unit.CovertToAPI(Coordinate.Y, dut), 0), tempfs, m_Doc.ActiveView);
+                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X, dut), Unit.ConvertToAPI(Coordinate.Y, dut), 0), tempfs, m_Doc.ActiveView);
             }
             catch (Exception e)
             {

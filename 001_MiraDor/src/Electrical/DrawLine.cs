@@ -25,7 +25,7 @@ namespace MiraDor.Electrical
         private Autodesk.Revit.DB.Document m_Document;
         /// <summary>
         /// The unit that Append's input coordinates are given in; every coordinate passes through
-        /// Unit.CovertToAPI with it.
+        /// Unit.ConvertToAPI with it.
         /// </summary>
         private Autodesk.Revit.DB.DisplayUnitType m_Dut;
 
@@ -51,12 +51,12 @@ namespace MiraDor.Electrical
             {
                 return; //因为划线需要两个不同的点，所以不处理相同点问题
             }
-            double Start_X = Unit.CovertToAPI(Start.X, m_Dut);
-            double Start_Y = Unit.CovertToAPI(Start.Y, m_Dut);
+            double Start_X = Unit.ConvertToAPI(Start.X, m_Dut);
+            double Start_Y = Unit.ConvertToAPI(Start.Y, m_Dut);
 
-            double End_X = Unit.CovertToAPI(End.X, m_Dut);
+            double End_X = Unit.ConvertToAPI(End.X, m_Dut);
 
-            double End_Y = Unit.CovertToAPI(End.Y, m_Dut);
+            double End_Y = Unit.ConvertToAPI(End.Y, m_Dut);
 
             // Z is forced to 0 so that every segment lies in one plane, as a detail curve in a
             // plan-like view needs.

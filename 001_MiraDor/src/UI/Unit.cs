@@ -8,7 +8,7 @@ namespace MiraDor.UI
         /// Converts a diagram coordinate, given in the project's display length unit, to Revit's
         /// internal unit, decimal feet. For example, 304.8 millimetres give 1.
         /// </summary>
-        public static double CovertToAPI(double value, DisplayUnitType dut)
+        public static double ConvertToAPI(double value, DisplayUnitType dut)
         {
             return UnitUtils.ConvertToInternalUnits(value, dut);
         }

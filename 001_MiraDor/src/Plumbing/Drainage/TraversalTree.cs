@@ -98,7 +98,7 @@ namespace MiraDor.Plumbing.Drainage
             catch (Exception)
             {
                 // If the length format cannot be read, decimal feet are used, so coordinates
-                // passed to Unit.CovertToAPI are then taken as feet.
+                // passed to Unit.ConvertToAPI are then taken as feet.
                 m_Dut = DisplayUnitType.DUT_DECIMAL_FEET;
             }
             DrainageLine = new DrawLine(m_Doc, LineStyleType.P_DRAINAGE_LINE, m_Dut);
@@ -1016,12 +1016,12 @@ namespace MiraDor.Plumbing.Drainage
                     // need a length over 8, except in-unit branches, which are always labelled.
                     if (Math.Abs(PreviousPiont1.Y - PreviousPiont2.Y) > 8)
                     {
-                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(PreviousPiont1.X - 1, m_Dut), Unit.CovertToAPI(PreviousPiont1.Y + 6, m_Dut), 0), new XYZ(0, 1, 0), new XYZ(0, 1, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
+                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPiont1.X - 1, m_Dut), Unit.ConvertToAPI(PreviousPiont1.Y + 6, m_Dut), 0), new XYZ(0, 1, 0), new XYZ(0, 1, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
                     }
                 }
                 else if (Math.Abs(PreviousPiont1.X - PreviousPiont2.X) > 8 || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
                 {
-                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(PreviousPiont1.X + 1, m_Dut), Unit.CovertToAPI(PreviousPiont1.Y + 1, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
+                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPiont1.X + 1, m_Dut), Unit.ConvertToAPI(PreviousPiont1.Y + 1, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
                 }
 
                 //如果当前的节点是家禽支管
@@ -1046,7 +1046,7 @@ namespace MiraDor.Plumbing.Drainage
                                 {
                                     AnnotationLine.Append(new XYZ(PreviousPiont1.X, PreviousPiont1.Y - 1, 0), new XYZ(PreviousPiont1.X + 1, PreviousPiont1.Y - 2, 0));
                                     AnnotationLine.Append(new XYZ(PreviousPiont1.X + 1, PreviousPiont1.Y - 2, 0), new XYZ(PreviousPiont1.X + 4, PreviousPiont1.Y - 2, 0));
-                                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(PreviousPiont1.X + 3, m_Dut), Unit.CovertToAPI(PreviousPiont1.Y - 1.2, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, parameter.AsString());
+                                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPiont1.X + 3, m_Dut), Unit.ConvertToAPI(PreviousPiont1.Y - 1.2, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, parameter.AsString());
                                 }
                             }
                         }
@@ -1105,7 +1105,7 @@ namespace MiraDor.Plumbing.Drainage
 					// A family symbol has to be active before an instance of it can be placed.
 					useTag.Activate();
 				}
-				m_Doc.Create.NewFamilyInstance(new XYZ(Unit.CovertToAPI(Coordinate.X, m_Dut), Unit.CovertToAPI(Coordinate.Y, m_Dut), 0), useTag, m_Doc.ActiveView);
+				m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X, m_Dut), Unit.ConvertToAPI(Coordinate.Y, m_Dut), 0), useTag, m_Doc.ActiveView);
 			}
 			catch (Exception)
 			{
@@ -1137,7 +1137,7 @@ namespace MiraDor.Plumbing.Drainage
                 // the rightmost system. They must be drawn after every system is laid out.
                 double Y = GetLevelRefY(level) - 5;
                 LevelLine.Append(new XYZ(-3, Y, 0), new XYZ(m_GlobalRightBottom.X + 10, Y, 0));
-                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(-2.5, m_Dut), Unit.CovertToAPI(Y + 1, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, level.Name);
+                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(-2.5, m_Dut), Unit.ConvertToAPI(Y + 1, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, level.Name);
             }
             LevelLine.Draw();
 		}

@@ -1081,7 +1081,7 @@ namespace MiraDor.Plumbing.Sprinkling
             //创建标签
             
             m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordPoint0.X + 4), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordPoint0.Y + 0.8, m_Dut), 0), //放置点
+                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordPoint0.X + 4), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordPoint0.Y + 0.8, m_Dut), 0), //放置点
                                         new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                         new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                         0.08,//文字大小
@@ -1095,7 +1095,7 @@ namespace MiraDor.Plumbing.Sprinkling
             SprinklingLine.Append(new Autodesk.Revit.DB.XYZ(recordPoint0.X, recordPoint0.Y, 0), new Autodesk.Revit.DB.XYZ(recordPoint1.X, recordPoint1.Y, 0));
             //创建文字
             m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordPoint0.X + 3), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordPoint0.Y + 0.8, m_Dut), 0), //放置点
+                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordPoint0.X + 3), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordPoint0.Y + 0.8, m_Dut), 0), //放置点
                                         new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                         new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                         0.08,//文字大小
@@ -1174,7 +1174,7 @@ namespace MiraDor.Plumbing.Sprinkling
                         {
                             //创建文字
                             m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordSPoint0.X - 1), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordSPoint0.Y + 1, m_Dut), 0), //放置点
+                                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordSPoint0.X - 1), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordSPoint0.Y + 1, m_Dut), 0), //放置点
                                                         new Autodesk.Revit.DB.XYZ(0, 1, 0), //方向
                                                         new Autodesk.Revit.DB.XYZ(0, 1, 0),//向下拉出方向
                                                         0.08,//文字大小
@@ -1189,7 +1189,7 @@ namespace MiraDor.Plumbing.Sprinkling
                         {
                             //创建文字
                             m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordSPoint0.X + 1), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordSPoint0.Y + 1, m_Dut), 0), //放置点
+                                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordSPoint0.X + 1), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordSPoint0.Y + 1, m_Dut), 0), //放置点
                                                         new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                                         new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                                         0.08,//文字大小
@@ -1203,7 +1203,7 @@ namespace MiraDor.Plumbing.Sprinkling
                         CreaetFamilyInstance("喷淋系统", new Autodesk.Revit.DB.XYZ(recordSPoint0.X + 2, recordSPoint0.Y, 0));
                         //创建文字
                         m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                                    new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordSPoint0.X + 16), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordSPoint0.Y - 4, m_Dut), 0), //放置点
+                                                    new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordSPoint0.X + 16), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordSPoint0.Y - 4, m_Dut), 0), //放置点
                                                     new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                                     new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                                     0.1,//文字大小
@@ -1212,7 +1212,7 @@ namespace MiraDor.Plumbing.Sprinkling
 
                         //创建文字
                         m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordSPoint0.X + 16), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordSPoint0.Y - 5, m_Dut), 0), //放置点
+                                                        new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordSPoint0.X + 16), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordSPoint0.Y - 5, m_Dut), 0), //放置点
                                                         new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                                         new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                                         0.08,//文字大小
@@ -1247,7 +1247,7 @@ namespace MiraDor.Plumbing.Sprinkling
                                         AnnotationLine.Append(new Autodesk.Revit.DB.XYZ(recordSPoint0.X + 1, recordSPoint0.Y - 2, 0), new Autodesk.Revit.DB.XYZ(recordSPoint0.X + 4, recordSPoint0.Y - 2, 0));
                                         //创建文字
                                         m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                                                    new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((recordSPoint0.X + 3), m_Dut), PlumbingUnit.Unit.CovertToAPI(recordSPoint0.Y - 1.2, m_Dut), 0), //放置点
+                                                                    new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordSPoint0.X + 3), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordSPoint0.Y - 1.2, m_Dut), 0), //放置点
                                                                     new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                                                     new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                                                     0.08,//文字大小
@@ -1313,7 +1313,7 @@ namespace MiraDor.Plumbing.Sprinkling
                 {
                     GetFamilySymbol.Activate();//激活族类型
                 }
-                m_Doc.Create.NewFamilyInstance(new Autodesk.Revit.DB.XYZ(Unit.CovertToAPI(Coordinate.X, m_Dut), Unit.CovertToAPI(Coordinate.Y, m_Dut), 0), GetFamilySymbol, m_Doc.ActiveView);
+                m_Doc.Create.NewFamilyInstance(new Autodesk.Revit.DB.XYZ(Unit.ConvertToAPI(Coordinate.X, m_Dut), Unit.ConvertToAPI(Coordinate.Y, m_Dut), 0), GetFamilySymbol, m_Doc.ActiveView);
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
             catch (Exception)
@@ -1340,12 +1340,12 @@ namespace MiraDor.Plumbing.Sprinkling
                 // the entry is drawn at Y 15.
                 double drawLineRelativeHeight = this.GetLevelRefY(level) - 5;
                 //楼层线
-                this.LevelLine.Append(new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI(-10, m_Dut), PlumbingUnit.Unit.CovertToAPI((drawLineRelativeHeight), m_Dut), 0),
-                                            new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI((m_GlobalRightBottom.X + 1), m_Dut), PlumbingUnit.Unit.CovertToAPI((drawLineRelativeHeight), m_Dut), 0)
+                this.LevelLine.Append(new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI(-10, m_Dut), PlumbingUnit.Unit.ConvertToAPI((drawLineRelativeHeight), m_Dut), 0),
+                                            new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((m_GlobalRightBottom.X + 1), m_Dut), PlumbingUnit.Unit.ConvertToAPI((drawLineRelativeHeight), m_Dut), 0)
                                             );
                 //楼层标识文字
                 m_Doc.Create.NewTextNote(m_Doc.ActiveView,
-                                                    new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.CovertToAPI(-9.5, m_Dut), PlumbingUnit.Unit.CovertToAPI((drawLineRelativeHeight + 1), m_Dut), 0), //放置点
+                                                    new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI(-9.5, m_Dut), PlumbingUnit.Unit.ConvertToAPI((drawLineRelativeHeight + 1), m_Dut), 0), //放置点
                                                     new Autodesk.Revit.DB.XYZ(1, 0, 0), //方向
                                                     new Autodesk.Revit.DB.XYZ(1, 0, 0),//向下拉出方向
                                                     0.08,//文字大小

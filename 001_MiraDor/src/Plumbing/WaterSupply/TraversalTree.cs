@@ -627,14 +627,14 @@ namespace MiraDor.Plumbing.WaterSupply
                     // labelled.
                     if (Math.Abs(preXyz.Y - lastXyz.Y) > 8.0)
                     {
-                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(preXyz.X-1.0,m_Dut), Unit.CovertToAPI(preXyz.Y-2.0,m_Dut), 0.0), new XYZ(0.0, 1.0, 0.0), new XYZ(0.0, 1.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
+                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(preXyz.X-1.0,m_Dut), Unit.ConvertToAPI(preXyz.Y-2.0,m_Dut), 0.0), new XYZ(0.0, 1.0, 0.0), new XYZ(0.0, 1.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
                                       strDN);
                        
                     }
                 }
                 else if (Math.Abs(preXyz.X - lastXyz.X) > 8.0 || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
                 {//水平水管道。
-                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(preXyz.X + 1.0, m_Dut), Unit.CovertToAPI(preXyz.Y + 1.0, m_Dut), 0.0), new XYZ(1.0, 0.0, 0.0), new XYZ(1.0, 0.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
+                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(preXyz.X + 1.0, m_Dut), Unit.ConvertToAPI(preXyz.Y + 1.0, m_Dut), 0.0), new XYZ(1.0, 0.0, 0.0), new XYZ(1.0, 0.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
                                       strDN);
                     
                 }
@@ -660,7 +660,7 @@ namespace MiraDor.Plumbing.WaterSupply
                             {
                                 AnnotationLine.Append(new XYZ(preXyz.X, preXyz.Y - 1.0, 0.0), new XYZ(preXyz.X + 1.0, preXyz.Y - 2.0, 0.0));
                                 AnnotationLine.Append(new XYZ(preXyz.X + 1.0, preXyz.Y - 2.0, 0.0), new XYZ(preXyz.X + 4.0, preXyz.Y - 2.0, 0.0));
-                                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI(preXyz.X + 3.0, m_Dut), Unit.CovertToAPI(preXyz.Y - 1.2, m_Dut), 0.0), new XYZ(1.0, 0.0, 0.0), new XYZ(1.0, 0.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
+                                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(preXyz.X + 3.0, m_Dut), Unit.ConvertToAPI(preXyz.Y - 1.2, m_Dut), 0.0), new XYZ(1.0, 0.0, 0.0), new XYZ(1.0, 0.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
                                      pa.AsString());
 
                             }
@@ -722,7 +722,7 @@ namespace MiraDor.Plumbing.WaterSupply
                 {
                     FamType.Activate();
                 }
-                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.CovertToAPI( Coordinate.X,m_Dut), Unit.CovertToAPI(Coordinate.Y,m_Dut), 0.0), FamType, m_Doc.ActiveView);
+                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI( Coordinate.X,m_Dut), Unit.ConvertToAPI(Coordinate.Y,m_Dut), 0.0), FamType, m_Doc.ActiveView);
             }
             catch (Exception)
             {
@@ -751,7 +751,7 @@ namespace MiraDor.Plumbing.WaterSupply
             {
                 p = GetLevelRefY(l) - 5; 
                 LevelLine.Append(new XYZ(-3, p, 0.0), new XYZ(m_startingElementNode.RightTop.X+10, p, 0.0));
-                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.CovertToAPI( - 2.5,m_Dut), Unit.CovertToAPI(p+1,m_Dut), 0.0), new XYZ(1.0, 0.0, 0.0), new XYZ(1.0, 0.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
+                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI( - 2.5,m_Dut), Unit.ConvertToAPI(p+1,m_Dut), 0.0), new XYZ(1.0, 0.0, 0.0), new XYZ(1.0, 0.0, 0.0), 0.08, Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,
                                          l.Name);
             }
             LevelLine.Draw();
