@@ -337,7 +337,7 @@ namespace MiraDor.Electrical
                                 tmpX = broadModuleX - 4;
                                 tmpY = posY;
                                 lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                                CreaetFamilyInstance("电气-广播模块-图例", new XYZ(broadModuleX, tmpY + 4, 0));
+                                CreateFamilyInstance("电气-广播模块-图例", new XYZ(broadModuleX, tmpY + 4, 0));
                                 (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(broadModuleX,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,1.ToString());
 
@@ -356,7 +356,7 @@ namespace MiraDor.Electrical
                             posX = tmpX;
                             tmpY = posY - 5;
                             lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-消防广播-图例", new XYZ(posX, tmpY, 0));
+                            CreateFamilyInstance("电气-消防广播-图例", new XYZ(posX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-8,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireBroadCastBox.Size.ToString());
                             // The broadcast column takes only 10 extra units, not the usual 20.
@@ -378,7 +378,7 @@ namespace MiraDor.Electrical
                             tmpX = posX;
                             tmpY = posY - 5;
                             lineBroadLineTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-消防报警电话-图例", new XYZ(posX, tmpY, 0));
+                            CreateFamilyInstance("电气-消防报警电话-图例", new XYZ(posX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireTelCradle.Size.ToString());
                             // telX moves past this column, so a following button branch knows a
@@ -411,7 +411,7 @@ namespace MiraDor.Electrical
                             tmpX = posX;
                             tmpY = posY - 5;
                             lineBroadLineTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-带电话插孔手动报警按钮-图例", new XYZ(posX, tmpY, 0));
+                            CreateFamilyInstance("电气-带电话插孔手动报警按钮-图例", new XYZ(posX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,hand.Size.ToString());
                             telX = tmpX + 10;
@@ -425,7 +425,7 @@ namespace MiraDor.Electrical
                             tmpX = posX;
                             tmpY = posY - 5;
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-消火栓启泵按钮-图例", new XYZ(posX, tmpY, 0));
+                            CreateFamilyInstance("电气-消火栓启泵按钮-图例", new XYZ(posX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireButtonBox.Size.ToString());
                             deviceX += 20;
@@ -445,7 +445,7 @@ namespace MiraDor.Electrical
                             posY = 50 + tmpN;
                             tmpX = posX;
                             lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-声光报警器-图例", new XYZ(deviceX, tmpY, 0));
+                            CreateFamilyInstance("电气-声光报警器-图例", new XYZ(deviceX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,firewarmApparatus.Size.ToString());
                             deviceX += 20;
@@ -458,7 +458,7 @@ namespace MiraDor.Electrical
                             tmpX = posX;
                             tmpY = posY - 5;
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-烟感探测器-图例", new XYZ(posX, tmpY, 0));
+                            CreateFamilyInstance("电气-烟感探测器-图例", new XYZ(posX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireSmokeBox.Size.ToString());
                             deviceX += 20;
@@ -472,7 +472,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
-                            CreaetFamilyInstance("电气-烟温复合探测器-图例", new XYZ(posX, tmpY, 0));
+                            CreateFamilyInstance("电气-烟温复合探测器-图例", new XYZ(posX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireUnionBox.Size.ToString());
                             deviceX += 20;
@@ -501,7 +501,7 @@ namespace MiraDor.Electrical
                             posY = 50 + tmpN;
                             tmpX = posX;
                             lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                            CreaetFamilyInstance("电气-输入输出模块-图例", new XYZ(deviceX, tmpY, 0));
+                            CreateFamilyInstance("电气-输入输出模块-图例", new XYZ(deviceX, tmpY, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,1.ToString());
                             if (elTmp != null)
@@ -517,7 +517,7 @@ namespace MiraDor.Electrical
                                 else if (tmpName.IndexOf("照明配电箱") >= 0)
                                     tmpFamily = "照明配电箱";
 
-                                CreaetFamilyInstance(tmpFamily, new XYZ(deviceX, tmpY - 10, 0));
+                                CreateFamilyInstance(tmpFamily, new XYZ(deviceX, tmpY - 10, 0));
 
                                 (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 														Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fi.Name);
@@ -539,7 +539,7 @@ namespace MiraDor.Electrical
                             tmpY = posY;
                             lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
-                            CreaetFamilyInstance("电气-信号隔离器-图例", new XYZ(tmpX + 4, tmpY + 4, 0));
+                            CreateFamilyInstance("电气-信号隔离器-图例", new XYZ(tmpX + 4, tmpY + 4, 0));
                             (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(tmpX+10,dut),Unit.ConvertToAPI(tmpY - 2,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireIsolation.Size.ToString());
                             posX = tmpX + 8;
@@ -562,7 +562,7 @@ namespace MiraDor.Electrical
                         lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
                         // 增加接线盒图例
-                        CreaetFamilyInstance("电气-接线箱-图例", new XYZ(baseLinePosX - 10, tmpN + 55, 0));
+                        CreateFamilyInstance("电气-接线箱-图例", new XYZ(baseLinePosX - 10, tmpN + 55, 0));
                         (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(baseLinePosX-50,dut),Unit.ConvertToAPI(tmpN+15,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,"JXX");
 
@@ -695,7 +695,7 @@ namespace MiraDor.Electrical
         /// active view. Any failure, including no matching type, returns Failed without raising,
         /// and callers ignore the result.
         /// </summary>
-        Result CreaetFamilyInstance(string FamilyName, XYZ Coordinate)
+        Result CreateFamilyInstance(string FamilyName, XYZ Coordinate)
         {
             FamilySymbol sy0 = null;
             FilteredElementCollector fec = new FilteredElementCollector(m_Doc);

@@ -76,7 +76,7 @@ namespace MiraDor.Electrical
                         trans.Start();
                         try
                         {
-                            // Symbols are loaded before drawing, because CreaetFamilyInstance can
+                            // Symbols are loaded before drawing, because CreateFamilyInstance can
                             // only find families already in the document.
                             m_Doc.LoadFamily(FamilyFolderPath + "\\SPD浪涌保护器图例.rfa");
                             m_Doc.LoadFamily(FamilyFolderPath + "\\SPD浪涌保护器图例-横向.rfa");
@@ -321,7 +321,7 @@ namespace MiraDor.Electrical
                                 FamilyName = "微型漏电保护断路器图例";
                                 Kind = "GS202-C" + es.Rating.ToString() + "/0.03\nΔt<0.1s";
                             }
-                            CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
+                            CreateFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
                             //绘制字段
                             //绘制支路导线字段
                             double CurrentKXX = x3 - 1;
@@ -415,7 +415,7 @@ namespace MiraDor.Electrical
                             //绘制开关及字段
                             string FamilyName = "微型漏电保护断路器图例";
                             string Kind = "GS202-C" + (GetSinglePhaseSwitch(fSinglePhaseReserved * 1000)).ToString() + "/0.03\nΔt<0.1s";
-                            CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
+                            CreateFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
                             //绘制字段
                             //绘制支路导线字段
                             double CurrentKXX = x3 - 1;
@@ -462,7 +462,7 @@ namespace MiraDor.Electrical
                             //绘制开关及字段
                             string FamilyName = "微型漏电保护断路器图例";
                             string Kind = "GS202-C" + (GetTriphaseSwitch(fTriPhaseReserved * 1000)).ToString() + "/0.03\nΔt<0.1s";
-                            CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
+                            CreateFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
                             //绘制字段
                             //绘制支路导线字段
                             double CurrentKXX = x3 - 1;
@@ -511,9 +511,9 @@ namespace MiraDor.Electrical
                             OutletLine.Append(new XYZ(x3, y5, 0), new XYZ(x4, y6, 0));//绘制出线线条
                             //绘制开关及字段
                             string FamilyName = "熔断器图例";
-                            CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
+                            CreateFamilyInstance(FamilyName, new XYZ(x3, y4 + 10, 0));
                             FamilyName = "SPD浪涌保护器图例";
-                            CreaetFamilyInstance(FamilyName, new XYZ(x3, y4 - 1, 0));
+                            CreateFamilyInstance(FamilyName, new XYZ(x3, y4 - 1, 0));
                             double CurrentKXX = x3 - 1;
                             double CurrentKXY = y3 + 25;
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentKXX + 4, dut), Unit.ConvertToAPI(CurrentKXY + 20, dut), 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0),
@@ -573,16 +573,16 @@ namespace MiraDor.Electrical
                         //开关设置（进线类型为IO模块时，总进线采用1P漏电保护空开+IO输入模块的设置）
                         if ("是" == GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.HAS_IO, p))
                         {
-                            CreaetFamilyInstance("微型漏电保护断路器图例", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 10, 0));
+                            CreateFamilyInstance("微型漏电保护断路器图例", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 10, 0));
                             OutletLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 4.5, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 2, y6 + 5 + 4.5, 0));//绘制出线线条
                             OutletLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 4.5, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 15, 0));//绘制出线线条
-                            CreaetFamilyInstance("消防IO模块", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 15 + 5, 0));
+                            CreateFamilyInstance("消防IO模块", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 9, y6 + 5 + 15 + 5, 0));
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 12, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125/YO\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                         }
                         else
                         {
-                            CreaetFamilyInstance("微型断路器图例", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 10, 0));
+                            CreateFamilyInstance("微型断路器图例", new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 10, 0));
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 12, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                         }
@@ -849,7 +849,7 @@ namespace MiraDor.Electrical
                                     FamilyName = "微型漏电保护断路器图例-横向";
                                     Kind = "GS202-C" + es.Rating.ToString() + "/0.03  Δt<0.1s";
                                 }
-                                CreaetFamilyInstance(FamilyName, new XYZ(Bx, By, 0));
+                                CreateFamilyInstance(FamilyName, new XYZ(Bx, By, 0));
                                 x = Bx - 5;
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              Unit.ConvertToAPI(Kind.Length * 4, dut), TextAlignFlags.TEF_ALIGN_LEFT, Kind);
@@ -902,7 +902,7 @@ namespace MiraDor.Electrical
                                 string Kind = "S204-C40";
                                 string FamilyName = null;
                                 FamilyName = "微型断路器图例-横向";
-                                CreaetFamilyInstance(FamilyName, new XYZ(Bx, By, 0));
+                                CreateFamilyInstance(FamilyName, new XYZ(Bx, By, 0));
                                 x = Bx - 5;
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              Unit.ConvertToAPI(Kind.Length * 4, dut), TextAlignFlags.TEF_ALIGN_LEFT, Kind);
@@ -915,7 +915,7 @@ namespace MiraDor.Electrical
                                 OutletLine.Append(new XYZ(Ax, CurrentY+Ay, 0), new XYZ(Bx, By, 0));//绘制出线线条
                                 OutletLine.Append(new XYZ(Cx, Ay, 0), new XYZ(Cx+15, By, 0));//绘制出线线条
                                 FamilyName = "SPD浪涌保护器图例-横向";
-                                CreaetFamilyInstance(FamilyName, new XYZ(Cx+15, By,0));
+                                CreateFamilyInstance(FamilyName, new XYZ(Cx+15, By,0));
                             }
                             #endregion
                             #endregion
@@ -953,7 +953,7 @@ namespace MiraDor.Electrical
                             x1 = CurrentX + 15 + 15;
                             if ("是" == GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.HAS_IO, p))
                             {
-                                CreaetFamilyInstance("微型漏电保护断路器图例-横向", new XYZ(x1, y1, 0));
+                                CreateFamilyInstance("微型漏电保护断路器图例-横向", new XYZ(x1, y1, 0));
                                 string TempString = "S1N-125/YO\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P";
                                 // The IO module is dropped at least as far as its label is long,
                                 // at 2 units per character. Otherwise it is dropped half the row
@@ -970,14 +970,14 @@ namespace MiraDor.Electrical
                                 }
                                 x1 = x1 + 5;
                                 OutletLine.Append(new XYZ(x1, y1, 0), new XYZ(x1, y2, 0));
-                                CreaetFamilyInstance("消防IO模块", new XYZ(x1, y2, 0));
+                                CreateFamilyInstance("消防IO模块", new XYZ(x1, y2, 0));
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x1 - 2, dut), Unit.ConvertToAPI(y2 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, TempString);
                                 Mx = y2 + 10;
                             }
                             else
                             {
-                                CreaetFamilyInstance("微型断路器图例-横向", new XYZ(x1, y1, 0));
+                                CreateFamilyInstance("微型断路器图例-横向", new XYZ(x1, y1, 0));
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x1 + 2, dut), Unit.ConvertToAPI(y1 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                                 // Without IO, Mx is simply the bottom of the circuit rows.
@@ -1233,7 +1233,7 @@ namespace MiraDor.Electrical
         /// tempfs stays null, the call inside the try throws, and Failed is returned with nothing
         /// placed.
         /// </summary>
-        private Result CreaetFamilyInstance(string FamilyName, XYZ Coordinate)
+        private Result CreateFamilyInstance(string FamilyName, XYZ Coordinate)
         {
             FamilySymbol fs = null;
             FilteredElementCollector tempe = new FilteredElementCollector(m_Doc);

@@ -1029,7 +1029,7 @@ namespace MiraDor.Plumbing.Drainage
                 {
                     // The floor-drain symbol goes at the end of the 4-unit in-unit stub, which
                     // matches the +4 added in the layout.
-                    CreaetFamilyInstance("地漏", new XYZ(PreviousPiont1.X + 4, PreviousPiont1.Y, 0));
+                    CreateFamilyInstance("地漏", new XYZ(PreviousPiont1.X + 4, PreviousPiont1.Y, 0));
                 }
                 //如果当前节点是立管标记属性
                 if (elementNode.PipeType == TreeNode.PipeObjectType.STAND_PIPE)
@@ -1065,7 +1065,7 @@ namespace MiraDor.Plumbing.Drainage
 		/// 创建族实例的方法
 		/// </summary>
 		/// <param name="FamilyName"></param>
-		private Result CreaetFamilyInstance(string FamilyName, XYZ Coordinate)
+		private Result CreateFamilyInstance(string FamilyName, XYZ Coordinate)
 		{
 			//默认的族实例
 			FamilySymbol familySymbol = null;

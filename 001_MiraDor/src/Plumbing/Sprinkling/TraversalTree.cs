@@ -1200,7 +1200,7 @@ namespace MiraDor.Plumbing.Sprinkling
 
                     if (elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
                     {
-                        CreaetFamilyInstance("喷淋系统", new Autodesk.Revit.DB.XYZ(recordSPoint0.X + 2, recordSPoint0.Y, 0));
+                        CreateFamilyInstance("喷淋系统", new Autodesk.Revit.DB.XYZ(recordSPoint0.X + 2, recordSPoint0.Y, 0));
                         //创建文字
                         m_Doc.Create.NewTextNote(m_Doc.ActiveView,
                                                     new Autodesk.Revit.DB.XYZ(PlumbingUnit.Unit.ConvertToAPI((recordSPoint0.X + 16), m_Dut), PlumbingUnit.Unit.ConvertToAPI(recordSPoint0.Y - 4, m_Dut), 0), //放置点
@@ -1273,7 +1273,7 @@ namespace MiraDor.Plumbing.Sprinkling
         /// </summary>
         /// <param name="FamilyName">族名</param>
         /// <returns></returns>
-        private Autodesk.Revit.UI.Result CreaetFamilyInstance(string FamilyName, Autodesk.Revit.DB.XYZ Coordinate)
+        private Autodesk.Revit.UI.Result CreateFamilyInstance(string FamilyName, Autodesk.Revit.DB.XYZ Coordinate)
         {
             //过滤类别为详图项目的族
             Autodesk.Revit.DB.FamilySymbol FamilySymbol = null;

@@ -644,8 +644,8 @@ namespace MiraDor.Plumbing.WaterSupply
                 {
                     // The valve is placed 2 units and the break 4 units along the stub from its
                     // start. Both are detail families looked up by name.
-                    CreaetFamilyInstance("入户阀门",new XYZ(preXyz.X + DefaultStandPipeDistance/5.0, preXyz.Y, 0.0));
-                    CreaetFamilyInstance("水管断线", new XYZ(preXyz.X + 2* DefaultStandPipeDistance / 5.0, preXyz.Y, 0.0));
+                    CreateFamilyInstance("入户阀门",new XYZ(preXyz.X + DefaultStandPipeDistance/5.0, preXyz.Y, 0.0));
+                    CreateFamilyInstance("水管断线", new XYZ(preXyz.X + 2* DefaultStandPipeDistance / 5.0, preXyz.Y, 0.0));
                 }
 
                 //绘制立管竖横线
@@ -686,7 +686,7 @@ namespace MiraDor.Plumbing.WaterSupply
         /// view. A missing family or type makes FamType null, and the resulting exception is
         /// reported as Failed.
         /// </summary>
-        private Autodesk.Revit.UI.Result CreaetFamilyInstance(String FamilyName, XYZ Coordinate)
+        private Autodesk.Revit.UI.Result CreateFamilyInstance(String FamilyName, XYZ Coordinate)
         {
             FamilySymbol FamInstance = null;
             FilteredElementCollector Collector = new FilteredElementCollector(m_Doc);
