@@ -12,7 +12,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
 using MiraDor.UI;
-using ItemFactoryBase = Autodesk.Revit.Creation.ItemFactoryBase;
 
 namespace MiraDor.Electrical
 {
@@ -29,7 +28,6 @@ namespace MiraDor.Electrical
         public Result Execute(ExternalCommandData CommandData, ref string message, ElementSet elements)
         {
             UIApplication app = CommandData.Application;
-            Autodesk.Revit.ApplicationServices.Application apps = app.Application;
             m_Doc = app.ActiveUIDocument.Document;
             // 当前文件所在的绝对目录
             string startupPath = typeof(CreateFireControlSystem).Assembly.Location;
@@ -121,7 +119,7 @@ namespace MiraDor.Electrical
                 if (level != null)
                 {
                     //弹性数组
-                    ElementSet setFileLight = null;
+                    ElementSet floorDevices = null;
                     //图纸用消防设备                    
                     foreach (Element e2 in fireAlarmDevices)
                     {
@@ -139,10 +137,10 @@ namespace MiraDor.Electrical
                                     string levelName = e2p.AsValueString();
                                     if (levelName == level.Name)
                                     {
-                                        if (setFileLight == null)
-                                            setFileLight = new ElementSet();
+                                        if (floorDevices == null)
+                                            floorDevices = new ElementSet();
 
-                                        setFileLight.Insert(e2);
+                                        floorDevices.Insert(e2);
                                     }
                                 }
                             }
@@ -150,18 +148,18 @@ namespace MiraDor.Electrical
                         else if (e2.LevelId == level.Id)
                         {
 
-                            if (setFileLight == null)
-                                setFileLight = new ElementSet();
+                            if (floorDevices == null)
+                                floorDevices = new ElementSet();
 
-                            setFileLight.Insert(e2);
+                            floorDevices.Insert(e2);
                         }
                     }
 
                     // Floors with no matching devices get no set. Rows are therefore consecutive
                     // and do not leave gaps for empty levels.
-                    if (setFileLight != null && setFileLight.Size > 0)
+                    if (floorDevices != null && floorDevices.Size > 0)
                     {
-                        fireElementSet.Add(setFileLight);
+                        fireElementSet.Add(floorDevices);
                     }
                 }
             }
@@ -195,9 +193,9 @@ namespace MiraDor.Electrical
                     // 信号干线的x坐标
                     double wireBaseX = baseLinePosX + 5;
                     // 电话干线的x坐标
-                    double Y = wireBaseX + 5;
+                    double telBaseX = wireBaseX + 5;
                     // 广播干线的x坐标
-                    double Z = Y + 5;
+                    double broadBaseX = telBaseX + 5;
 
                     tmpN = 0;
                     double posY = maxY;
@@ -213,23 +211,23 @@ namespace MiraDor.Electrical
                     Element elTmp = null;
 
                     DrawLine lineFireMainPower = new DrawLine(m_Doc, LineStyleType.E_MAINPOWER_LINE, dut);
-                    DrawLine lineFireMainSingle = new DrawLine(m_Doc, LineStyleType.E_MAINSIGNAL_LINE, dut);
+                    DrawLine lineFireMainSignal = new DrawLine(m_Doc, LineStyleType.E_MAINSIGNAL_LINE, dut);
                     DrawLine lineFireMainTel = new DrawLine(m_Doc, LineStyleType.E_MAINTEL_LINE, dut);
                     DrawLine lineFireMainBroad = new DrawLine(m_Doc, LineStyleType.E_MAINBROADCAST_LINE, dut);
                     DrawLine lineBroadLinePower = new DrawLine(m_Doc, LineStyleType.E_POWER_LINE, dut);
-                    DrawLine lineBroadLineSingle = new DrawLine(m_Doc, LineStyleType.E_SIGNAL_LINE, dut);
+                    DrawLine lineBroadLineSignal = new DrawLine(m_Doc, LineStyleType.E_SIGNAL_LINE, dut);
                     DrawLine lineBroadLineTel = new DrawLine(m_Doc, LineStyleType.E_TEL_LINE, dut);
                     DrawLine lineBroadLineBroad = new DrawLine(m_Doc, LineStyleType.E_BROADCAST_LINE, dut);
                     DrawLine lineFireLine = new DrawLine(m_Doc, LineStyleType.LEVEL_LINE, dut);
                     // Each floor set gets one horizontal band, 60 units tall.
-                    foreach (ElementSet setFileLight in fireElementSet)
+                    foreach (ElementSet floorDevices in fireElementSet)
                     {
                         posX = baseLinePosX;
                         posY = maxY;
-                        telX = Y;
+                        telX = telBaseX;
                         // Legend columns start at 40 past the broadcast trunk, at x = 65. Each
                         // drawn device type then moves deviceX right, usually by 20.
-                        deviceX = Z + 40;
+                        deviceX = broadBaseX + 40;
                         // Band offset for this floor. For example, the third floor row (nIndex 2)
                         // gives tmpN = 120, so its signal branch runs at y = 165 and its power
                         // branch at y = 170.
@@ -250,7 +248,7 @@ namespace MiraDor.Electrical
                         // matching test wins, so the order of the checks matters for names that
                         // contain more than one key. Non-FamilyInstance elements and unmatched
                         // names are ignored.
-                        foreach (Element e in setFileLight)
+                        foreach (Element e in floorDevices)
                         {
                             FamilyInstance fi = e as FamilyInstance;
                             if (fi != null)
@@ -317,12 +315,13 @@ namespace MiraDor.Electrical
                         if (fireBroadCastBox.Size > 0)
                         {
                             // When the floor has a junction box, the broadcast branch passes
-                            // through a broadcast module legend at Z + 10, labelled with a count
-                            // of 1. The speaker legend then sits 20 past the module. Without a
-                            // junction box, the speaker sits 34 past the broadcast trunk.
+                            // through a broadcast module legend at broadBaseX + 10, labelled with
+                            // a count of 1. The speaker legend then sits 20 past the module.
+                            // Without a junction box, the speaker sits 34 past the broadcast
+                            // trunk.
                             if (fireAlarmBox.Size > 0)
                             {
-                                double broadModuleX = Z + 10;
+                                double broadModuleX = broadBaseX + 10;
                                 posX = broadModuleX - 2;
                                 posY = 45 + tmpN;
                                 tmpX = posX;
@@ -332,13 +331,13 @@ namespace MiraDor.Electrical
                                 posY = 50 + tmpN;
                                 tmpX = posX;
                                 lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
-                                posX = Z;
+                                posX = broadBaseX;
                                 posY = 25 + tmpN;
                                 tmpX = broadModuleX - 4;
                                 tmpY = posY;
                                 lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                                 CreateFamilyInstance("电气-广播模块-图例", new XYZ(broadModuleX, tmpY + 4, 0));
-                                (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(broadModuleX,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),  Unit.ConvertToAPI(10,dut), 
+                                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(broadModuleX,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,1.ToString());
 
                                 posX = broadModuleX + 4.1;
@@ -346,7 +345,7 @@ namespace MiraDor.Electrical
                             }
                             else
                             {
-                                posX = Z;
+                                posX = broadBaseX;
                                 tmpX = posX + 34;
                             }
 
@@ -357,7 +356,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-消防广播-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-8,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-8,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireBroadCastBox.Size.ToString());
                             // The broadcast column takes only 10 extra units, not the usual 20.
                             deviceX += 10;
@@ -379,7 +378,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-消防报警电话-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireTelCradle.Size.ToString());
                             // telX moves past this column, so a following button branch knows a
                             // phone was already drawn.
@@ -390,10 +389,10 @@ namespace MiraDor.Electrical
                         //手动报警按钮带电话插孔
                         if (hand.Size > 0)
                         {
-                            // telX still equal to Y means no phone column was drawn on this floor,
-                            // so the button branch starts at the telephone trunk. Otherwise it
-                            // starts 15 past the previous column, continuing the earlier branch.
-                            if (telX == Y)
+                            // telX still equal to telBaseX means no phone column was drawn on this
+                            // floor, so the button branch starts at the telephone trunk. Otherwise
+                            // it starts 15 past the previous column, continuing the earlier branch.
+                            if (telX == telBaseX)
                             {
                                 posX = telX;
                             }
@@ -412,7 +411,7 @@ namespace MiraDor.Electrical
                             tmpY = posY - 5;
                             lineBroadLineTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-带电话插孔手动报警按钮-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,hand.Size.ToString());
                             telX = tmpX + 10;
                             deviceX += 20;
@@ -424,9 +423,9 @@ namespace MiraDor.Electrical
                             posY = 45 + tmpN;
                             tmpX = posX;
                             tmpY = posY - 5;
-                            lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                            lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-消火栓启泵按钮-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireButtonBox.Size.ToString());
                             deviceX += 20;
                         }
@@ -440,13 +439,13 @@ namespace MiraDor.Electrical
                             posY = 45 + tmpN;
                             tmpX = posX;
                             tmpY = posY - 5;
-                            lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                            lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             posX = deviceX + 2;
                             posY = 50 + tmpN;
                             tmpX = posX;
                             lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-声光报警器-图例", new XYZ(deviceX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,firewarmApparatus.Size.ToString());
                             deviceX += 20;
                         }
@@ -457,9 +456,9 @@ namespace MiraDor.Electrical
                             posY = 45 + tmpN;
                             tmpX = posX;
                             tmpY = posY - 5;
-                            lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                            lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-烟感探测器-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireSmokeBox.Size.ToString());
                             deviceX += 20;
                         }
@@ -470,10 +469,10 @@ namespace MiraDor.Electrical
                             posY = 45 + tmpN;
                             tmpX = posX;
                             tmpY = posY - 5;
-                            lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                            lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
                             CreateFamilyInstance("电气-烟温复合探测器-图例", new XYZ(posX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX,dut),Unit.ConvertToAPI(tmpY-11,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireUnionBox.Size.ToString());
                             deviceX += 20;
                         }
@@ -483,26 +482,26 @@ namespace MiraDor.Electrical
                         // IO modules are paired with panels by position. The nth module gets the
                         // nth panel. Modules beyond the number of panels get only the module
                         // symbol.
-                        Element[] pArry = fireDisBox.ToArray();
+                        Element[] panels = fireDisBox.ToArray();
                         foreach (Element ce in fireControlBox)
                         {
                             tmpFamily = "";
                             elTmp = null;
                             // elTmp is reset each pass so a module without a panel does not reuse
                             // the previous one.
-                            if (pArry.Length > c0)
-                                elTmp = pArry[c0];
+                            if (panels.Length > c0)
+                                elTmp = panels[c0];
                             posX = deviceX - 2;
                             posY = 45 + tmpN;
                             tmpX = posX;
                             tmpY = posY - 5;
-                            lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                            lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             posX = deviceX + 2;
                             posY = 50 + tmpN;
                             tmpX = posX;
                             lineBroadLinePower.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                             CreateFamilyInstance("电气-输入输出模块-图例", new XYZ(deviceX, tmpY, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-4,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,1.ToString());
                             if (elTmp != null)
                             {
@@ -519,7 +518,7 @@ namespace MiraDor.Electrical
 
                                 CreateFamilyInstance(tmpFamily, new XYZ(deviceX, tmpY - 10, 0));
 
-                                (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                                m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(deviceX+8,dut),Unit.ConvertToAPI(tmpY-5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 														Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fi.Name);
                             }
                             // Each IO module takes its own 20-unit column and is labelled with a
@@ -537,10 +536,10 @@ namespace MiraDor.Electrical
                             posY = 45 + tmpN;
                             tmpX = posX + 32;
                             tmpY = posY;
-                            lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                            lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
 
                             CreateFamilyInstance("电气-信号隔离器-图例", new XYZ(tmpX + 4, tmpY + 4, 0));
-                            (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(tmpX+10,dut),Unit.ConvertToAPI(tmpY - 2,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                            m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(tmpX+10,dut),Unit.ConvertToAPI(tmpY - 2,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,fireIsolation.Size.ToString());
                             posX = tmpX + 8;
                         }
@@ -554,7 +553,7 @@ namespace MiraDor.Electrical
                         // the last drawn column.
                         tmpX = deviceX - 10;
                         tmpY = posY;
-                        lineBroadLineSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
+                        lineBroadLineSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, tmpY, 0));
                         posX = baseLinePosX;
                         posY = 50 + tmpN;
                         tmpX = deviceX - 10;
@@ -563,7 +562,7 @@ namespace MiraDor.Electrical
 
                         // 增加接线盒图例
                         CreateFamilyInstance("电气-接线箱-图例", new XYZ(baseLinePosX - 10, tmpN + 55, 0));
-                        (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(baseLinePosX-50,dut),Unit.ConvertToAPI(tmpN+15,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(baseLinePosX-50,dut),Unit.ConvertToAPI(tmpN+15,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,"JXX");
 
                         nIndex++;
@@ -583,20 +582,20 @@ namespace MiraDor.Electrical
                     posX = wireBaseX;
                     posY = 45 + tmpN;
                     tmpX = posX;
-                    lineFireMainSingle.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, maxY, 0));
+                    lineFireMainSignal.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, maxY, 0));
                     // The telephone trunk runs only up to the telephone branch height of the
                     // highest floor with manual buttons or phones. For example, maxX0 = 3 gives
                     // y = 215.
                     if (maxX0 >= 0)
                     {
-                        posX = Y;
+                        posX = telBaseX;
                         posY = 35 + maxX0 * 60;
                         tmpX = posX;
                         lineFireMainTel.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, maxY, 0));
                     }
                     if (maxY0 >= 0)
                     {
-                        posX = Z;
+                        posX = broadBaseX;
                         posY = 35 + maxY0 * 60;
                         tmpX = posX;
                         lineFireMainBroad.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, maxY, 0));
@@ -614,7 +613,7 @@ namespace MiraDor.Electrical
                         tmpX = maxX;
                         lineFireLine.Append(new XYZ(posX, posY, 0), new XYZ(tmpX, posY, 0));
 
-                        (m_Doc.Create as ItemFactoryBase).NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX+5,dut),Unit.ConvertToAPI(posY+5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
+                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(posX+5,dut),Unit.ConvertToAPI(posY+5,dut),0), new XYZ(1,0,0), new XYZ(1,0,0),  Unit.ConvertToAPI(10,dut), 
 													Autodesk.Revit.DB.TextAlignFlags.TEF_ALIGN_RIGHT,levelName);
                         index++;
                     }
@@ -627,11 +626,11 @@ namespace MiraDor.Electrical
                     // Lines are only collected by Append. Nothing reaches the view until Draw is
                     // called, and that must happen before Commit.
                     lineFireMainPower.Draw();
-                    lineFireMainSingle.Draw();
+                    lineFireMainSignal.Draw();
                     lineFireMainTel.Draw();
                     lineFireMainBroad.Draw();
                     lineBroadLinePower.Draw();
-                    lineBroadLineSingle.Draw();
+                    lineBroadLineSignal.Draw();
                     lineBroadLineTel.Draw();
                     lineBroadLineBroad.Draw();
                     lineFireLine.Draw();
@@ -700,22 +699,22 @@ namespace MiraDor.Electrical
             FamilySymbol sy0 = null;
             FilteredElementCollector fec = new FilteredElementCollector(m_Doc);
             ICollection<Element> lfs = fec.OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_DetailComponents).ToElements();
-            FamilySymbol fsCableTray = null;
-            foreach (Element ccte in lfs)
+            FamilySymbol legendSymbol = null;
+            foreach (Element element in lfs)
             {
-                sy0 = ccte as FamilySymbol;
+                sy0 = element as FamilySymbol;
                 // Stops at the first family with the name. Only its types are searched.
                 if (sy0.Category != null
                     && sy0.Family.Name == FamilyName)
                 {
-                    List<FamilySymbol> lsCableTray = new List<FamilySymbol>();
+                    List<FamilySymbol> legendSymbols = new List<FamilySymbol>();
                     foreach (ElementId oid in sy0.Family.GetFamilySymbolIds())
-                        lsCableTray.Add(m_Doc.GetElement(oid) as FamilySymbol);
-                    foreach (FamilySymbol ctt in lsCableTray)
+                        legendSymbols.Add(m_Doc.GetElement(oid) as FamilySymbol);
+                    foreach (FamilySymbol symbol in legendSymbols)
                     {
-                        if (ctt.Name == FamilyName)
+                        if (symbol.Name == FamilyName)
                         {
-                            fsCableTray = ctt;
+                            legendSymbol = symbol;
                             break; //break foreach
                         }
                     }
@@ -725,13 +724,13 @@ namespace MiraDor.Electrical
             try
             {
                 // A symbol must be active before an instance of it can be placed.
-                if (!fsCableTray.IsActive)
+                if (!legendSymbol.IsActive)
                 {
-                    fsCableTray.Activate();
+                    legendSymbol.Activate();
                 }
                 // Coordinates arrive in display units and are converted. Z is always 0 for these
                 // view-based detail items.
-                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X,dut),Unit.ConvertToAPI(Coordinate.Y,dut),0), fsCableTray, m_Doc.ActiveView);
+                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X,dut),Unit.ConvertToAPI(Coordinate.Y,dut),0), legendSymbol, m_Doc.ActiveView);
             }
             catch (Exception)
             {
