@@ -20,11 +20,6 @@ namespace Autodesk.Revit.Attributes
     public class JournalingAttribute : Attribute { public JournalingAttribute(JournalingMode mode) { } }
 }
 
-namespace Autodesk.Revit.ApplicationServices
-{
-    public class Application { }
-}
-
 namespace Autodesk.Revit.UI
 {
     using Autodesk.Revit.DB;
@@ -53,7 +48,6 @@ namespace Autodesk.Revit.UI
     {
         /// <summary>Stand-in only: an application whose active document is the given one.</summary>
         public UIApplication(Document document) { ActiveUIDocument = new UIDocument(document); }
-        public Autodesk.Revit.ApplicationServices.Application Application { get; } = new Autodesk.Revit.ApplicationServices.Application();
         public UIDocument ActiveUIDocument { get; }
     }
 

@@ -30,7 +30,6 @@ namespace MiraDor.Electrical
         public Autodesk.Revit.UI.Result Execute(ExternalCommandData CommandData, ref string message, ElementSet elements)
         {
             UIApplication uiApp = CommandData.Application;
-            Autodesk.Revit.ApplicationServices.Application app = uiApp.Application;
             m_Doc = uiApp.ActiveUIDocument.Document;
             var FilePath = System.IO.Path.GetDirectoryName(typeof(CreatePowerSupplySystem).Assembly.Location);
             // Families are looked up in Family\Electrical under the parent of the add-in's folder.
@@ -118,12 +117,12 @@ namespace MiraDor.Electrical
         /// display units and are converted with Unit.ConvertToAPI when placed. Every board gets six
         /// rows of height 6, a 23-wide header column, and one column per circuit, reserve or SPD.
         /// </summary>
-        private Result CreateVerticalSystem(IList<Autodesk.Revit.DB.Element> PannelElements)
+        private Result CreateVerticalSystem(IList<Autodesk.Revit.DB.Element> PanelElements)
         {
             double CurrentX = 0;//用于记录当前字符串末尾的位置
             double CurrentY = 0;//用于记录当前字符串末尾的位置
             List<string> PanelNameList = new List<string>();//用于记录画过的配电箱
-            foreach (Autodesk.Revit.DB.Element p in PannelElements)//循环绘制每一个配电箱的系统
+            foreach (Autodesk.Revit.DB.Element p in PanelElements)//循环绘制每一个配电箱的系统
             {
                 FamilyInstance fPanel = p as FamilyInstance;
                 // The column count adds one each for a positive three-phase reserve, a positive
@@ -587,10 +586,10 @@ namespace MiraDor.Electrical
                              0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
                         }
                         //干线导线
-                        string strHandLine = GetTrunkWireType(type, CompPowerS * 1000, p);
+                        string strTrunkWire = GetTrunkWireType(type, CompPowerS * 1000, p);
                         tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 5 + 15 - 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                           Unit.ConvertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_TOP | TextAlignFlags.TEF_ALIGN_LEFT, strHandLine);
-                        TextLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 15, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + (strHandLine.Length * 2), y6 + 5 + 15, 0));
+                           Unit.ConvertToAPI(strTrunkWire.Length * 4, dut), TextAlignFlags.TEF_ALIGN_TOP | TextAlignFlags.TEF_ALIGN_LEFT, strTrunkWire);
+                        TextLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2), y6 + 5 + 15, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + (strTrunkWire.Length * 2), y6 + 5 + 15, 0));
                         TextLine.Append(new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) - 1, y6 + 5 + 15 + 1, 0), new XYZ(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, y6 + 5 + 15 - 1, 0));
                         // When the board has more connected systems than it supplies, the extra
                         // system is its feed from an upstream board. It is labelled
@@ -610,7 +609,7 @@ namespace MiraDor.Electrical
                                 }
                             }
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + (ESysWidth * nElecSysCount / 2) + 1, dut), Unit.ConvertToAPI(y6 + 5 + 15 + 1, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                                  Unit.ConvertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_LEFT, strElecSysName + "/" + strPanelName);
+                                  Unit.ConvertToAPI(strTrunkWire.Length * 4, dut), TextAlignFlags.TEF_ALIGN_BOTTOM | TextAlignFlags.TEF_ALIGN_LEFT, strElecSysName + "/" + strPanelName);
                         }
                         string[] CalcWord ={"Pe=",
                                  CompPowerS.ToString("f2"),
@@ -619,19 +618,19 @@ namespace MiraDor.Electrical
                                  "\nCosΦ=0.8\nIjs=",
                                  CurrentCalc(type,CompPowerS*1000,GetCalcCoefficient(CompPowerS*1000)).ToString("f2"),
                                  "A"};
-                        string calcultedCurrent = CalcWord[0] + CalcWord[1] + CalcWord[2] + CalcWord[3] + CalcWord[4] + CalcWord[5] + CalcWord[6];
+                        string calculatedCurrent = CalcWord[0] + CalcWord[1] + CalcWord[2] + CalcWord[3] + CalcWord[4] + CalcWord[5] + CalcWord[6];
                         // When the columns are wide enough, the calculation text sits left inside
                         // the frame. Otherwise it starts at CurrentX + 5 so it stays inside the
                         // frame.
                         if (ESysWidth * nElecSysCount / 2 > 10)
                         {
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 23 + 1, dut), Unit.ConvertToAPI(CurrentY + (y6 + 5 + 10 - 2), dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                             0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
+                             0.1, TextAlignFlags.TEF_ALIGN_LEFT, calculatedCurrent);
                         }
                         else
                         {
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 5, dut), Unit.ConvertToAPI(CurrentY + (y6 + 5 + 10 - 2), dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                             0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
+                             0.1, TextAlignFlags.TEF_ALIGN_LEFT, calculatedCurrent);
                         }
                         x1 = CurrentX+23;
                         y1 = CurrentY + y4 - 1;
@@ -685,12 +684,12 @@ namespace MiraDor.Electrical
         /// from CurrentY - 44. The incoming cable comes in from the left, and the board name sits
         /// in the first 15-unit strip. Boards are placed side by side.
         /// </summary>
-        private Result CreateHorizontalSystem(IList<Autodesk.Revit.DB.Element> PannelElements)
+        private Result CreateHorizontalSystem(IList<Autodesk.Revit.DB.Element> PanelElements)
         {
             double CurrentX = 0;//用于记录当前字符串末尾的位置
             double CurrentY = 0;//用于记录当前字符串末尾的位置
             List<string> PanelNameList = new List<string>();//用于记录画过的配电箱
-            foreach (Autodesk.Revit.DB.Element p in PannelElements)//循环绘制每一个配电箱的系统
+            foreach (Autodesk.Revit.DB.Element p in PanelElements)//循环绘制每一个配电箱的系统
             {
                 FamilyInstance fPanel = p as FamilyInstance;
                 // AssignedElectricalSystems is checked before use. Column counting, name-based
@@ -698,7 +697,7 @@ namespace MiraDor.Electrical
                 if (fPanel.MEPModel.AssignedElectricalSystems != null)
                 {
                     int nElecSysCount = fPanel.MEPModel.AssignedElectricalSystems.Size; 
-                    double ESysPower = 0;
+                    double RightEdgeX = 0;
                     double fTriPhaseReserved = Double.Parse(GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.TRIPHASE_RESERVED, p));
                     double fSinglePhaseReserved = Double.Parse(GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.SINGLE_PHASE_RESERVED, p));
                     if (fTriPhaseReserved > 0) nElecSysCount += 1;
@@ -783,7 +782,7 @@ namespace MiraDor.Electrical
                             // A to B is the lead into the breaker, and C to D is the outlet line
                             // after it. B sits 20 right of A, C sits 10 right of B, and D sits 80
                             // right of C.
-                            double Ax, Ay, Bx, By, Cx, Dx, Mx;
+                            double Ax, Ay, Bx, By, Cx, Dx, BottomY;
                             Ax = CurrentX + 15 + 35;
                             Ay = CurrentY - 24 - 20;
                             Bx = Ax + 20;
@@ -887,7 +886,7 @@ namespace MiraDor.Electrical
                             // This holds the right edge of the drawing, the end of the outlet line
                             // plus the name width. It sets the outer frame and the next board's
                             // start.
-                            ESysPower = Dx+ESysWidth;
+                            RightEdgeX = Dx+ESysWidth;
                             #region"SPD"
                             // The SPD row reuses the next row position and has a fixed 40 A
                             // four-pole breaker. The row counts were already raised for it in
@@ -945,24 +944,24 @@ namespace MiraDor.Electrical
                             x = CurrentX + 15 + 25;
                             y = CurrentY - 24 + 6;
                             //绘制干线导线
-                            string strHandLine = GetTrunkWireType(type, CompPowerS * 1000, p);
+                            string strTrunkWire = GetTrunkWireType(type, CompPowerS * 1000, p);
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                               Unit.ConvertToAPI(strHandLine.Length * 4, dut), TextAlignFlags.TEF_ALIGN_CENTER, strHandLine);
+                               Unit.ConvertToAPI(strTrunkWire.Length * 4, dut), TextAlignFlags.TEF_ALIGN_CENTER, strTrunkWire);
 
                             //绘制开关
                             x1 = CurrentX + 15 + 15;
                             if ("是" == GetPanelPara(CreatePowerSupplySystem.DistributionBoxParaType.HAS_IO, p))
                             {
                                 CreateFamilyInstance("微型漏电保护断路器图例-横向", new XYZ(x1, y1, 0));
-                                string TempString = "S1N-125/YO\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P";
+                                string IoSwitchText = "S1N-125/YO\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P";
                                 // The IO module is dropped at least as far as its label is long,
                                 // at 2 units per character. Otherwise it is dropped half the row
-                                // span plus 8, so the module clears the breaker text. Mx records
-                                // its height for the frame.
-                                double dzz = TempString.Length * 2;
-                                if (dzz > (10.0 * nElecSysCount / 2 + 8))
+                                // span plus 8, so the module clears the breaker text. BottomY
+                                // records its height for the frame.
+                                double ioDrop = IoSwitchText.Length * 2;
+                                if (ioDrop > (10.0 * nElecSysCount / 2 + 8))
                                 {
-                                    y2 = y1 - dzz;
+                                    y2 = y1 - ioDrop;
                                 }
                                 else
                                 {
@@ -972,16 +971,16 @@ namespace MiraDor.Electrical
                                 OutletLine.Append(new XYZ(x1, y1, 0), new XYZ(x1, y2, 0));
                                 CreateFamilyInstance("消防IO模块", new XYZ(x1, y2, 0));
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x1 - 2, dut), Unit.ConvertToAPI(y2 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                             0.1, TextAlignFlags.TEF_ALIGN_LEFT, TempString);
-                                Mx = y2 + 10;
+                             0.1, TextAlignFlags.TEF_ALIGN_LEFT, IoSwitchText);
+                                BottomY = y2 + 10;
                             }
                             else
                             {
                                 CreateFamilyInstance("微型断路器图例-横向", new XYZ(x1, y1, 0));
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x1 + 2, dut), Unit.ConvertToAPI(y1 + 9, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                                  0.1, TextAlignFlags.TEF_ALIGN_LEFT, "S1N-125\n" + GetTriphaseSwitch(CompPowerS * 1000) + "A 3P");
-                                // Without IO, Mx is simply the bottom of the circuit rows.
-                                Mx = CurrentY - 24 - 10 - (10 * nElecSysCount);
+                                // Without IO, BottomY is simply the bottom of the circuit rows.
+                                BottomY = CurrentY - 24 - 10 - (10 * nElecSysCount);
                             }
                             //干线导线连接
                             BusLine.Append(new XYZ(Ax, CurrentY - 24 - 15, 0), new XYZ(Ax, CurrentY - 24 - 15 - (10 * nElecSysCount), 0));
@@ -995,26 +994,26 @@ namespace MiraDor.Electrical
                                         "A"
                                      };
                          
-                            string calcultedCurrent = CalcWord[0] + CalcWord[1] + CalcWord[2] + CalcWord[3] + CalcWord[4] + CalcWord[5] + CalcWord[6];
+                            string calculatedCurrent = CalcWord[0] + CalcWord[1] + CalcWord[2] + CalcWord[3] + CalcWord[4] + CalcWord[5] + CalcWord[6];
                             // Rows spanning more than 20 units leave room left of the bus for the
                             // calculation text. Otherwise it goes into the header band on the
                             // right.
                             if ((10.0 * nElecSysCount / 2) > 20)
                             {
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 15+15, dut), Unit.ConvertToAPI(y1 + (10.0 * nElecSysCount / 2) + 4, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                                 0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
+                                 0.1, TextAlignFlags.TEF_ALIGN_LEFT, calculatedCurrent);
                             }
                             else
                             {
                                 tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(CurrentX + 15 + 70, dut), Unit.ConvertToAPI(CurrentY -8-2, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
-                                 0.1, TextAlignFlags.TEF_ALIGN_LEFT, calcultedCurrent);
+                                 0.1, TextAlignFlags.TEF_ALIGN_LEFT, calculatedCurrent);
                             }
 
                             //编箱号文本
                             Ax = CurrentX + 15 + 10;
                             Ay = CurrentY - 24 - 10;
                             Bx = Ax;
-                            By = Mx - 10;
+                            By = BottomY - 10;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             Bx = Cx + 28;
                             Ay = By;
@@ -1023,32 +1022,32 @@ namespace MiraDor.Electrical
                             By = Ay;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             Ax = Bx;
-                            By = Mx - 10;
+                            By = BottomY - 10;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             // The outer frame and its header line enclose the whole board down to
-                            // Mx - 20, out to 10 past the right edge.
-                            Mx -= 5;
+                            // BottomY - 20, out to 10 past the right edge.
+                            BottomY -= 5;
                             Ax = CurrentX;
                             Ay = CurrentY;
                             Bx = Ax;
-                            By = Mx - 5 - 10;
+                            By = BottomY - 5 - 10;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
-                            Bx = ESysPower+10;
+                            Bx = RightEdgeX+10;
                             Ay = By;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             Ay = CurrentY;
                             By = Ay;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             Ax = Bx;
-                            By = Mx - 5 - 10;
+                            By = BottomY - 5 - 10;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             Ax = CurrentX + 15;
                             Ay = CurrentY;
                             Bx = Ax;
-                            By = Mx - 5 - 10;
+                            By = BottomY - 5 - 10;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
                             Ax = CurrentX;
-                            Bx = ESysPower + 10;
+                            Bx = RightEdgeX + 10;
                             Ay = CurrentY - 8;
                             By = Ay;
                             PanelLine.Append(new XYZ(Ax, Ay, 0), new XYZ(Bx, By, 0));
@@ -1058,7 +1057,7 @@ namespace MiraDor.Electrical
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, "箱子编号");
                             // "系统图" is centred across the frame's width, excluding the 15-wide
                             // name strip.
-                            x = CurrentX + (ESysPower + 10 - 15 - CurrentX) / 2;
+                            x = CurrentX + (RightEdgeX + 10 - 15 - CurrentX) / 2;
                             tn = m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(x, dut), Unit.ConvertToAPI(y, dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0),
                              0.1, TextAlignFlags.TEF_ALIGN_CENTER, "系统图");
                             #endregion
@@ -1068,7 +1067,7 @@ namespace MiraDor.Electrical
                             OutletLine.Draw();
                             PanelLine.Draw();
                             // The next board starts 10 beyond this board's outer frame.
-                            CurrentX = ESysPower + 10+ 10;
+                            CurrentX = RightEdgeX + 10+ 10;
                         }
                     }
                 }            
@@ -1230,32 +1229,32 @@ namespace MiraDor.Electrical
         /// <summary>
         /// Places one instance of a detail component family at Coordinate, given in display units.
         /// The family must contain a type whose name equals the family name. If none is found,
-        /// tempfs stays null, the call inside the try throws, and Failed is returned with nothing
-        /// placed.
+        /// legendSymbol stays null, the call inside the try throws, and Failed is returned with
+        /// nothing placed.
         /// </summary>
         private Result CreateFamilyInstance(string FamilyName, XYZ Coordinate)
         {
             FamilySymbol fs = null;
-            FilteredElementCollector tempe = new FilteredElementCollector(m_Doc);
-            ICollection<Autodesk.Revit.DB.Element> eles = tempe.OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_DetailComponents).ToElements();
-            FamilySymbol tempfs = null;
-            foreach (Autodesk.Revit.DB.Element tempe1 in eles)
+            FilteredElementCollector collector = new FilteredElementCollector(m_Doc);
+            ICollection<Autodesk.Revit.DB.Element> eles = collector.OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_DetailComponents).ToElements();
+            FamilySymbol legendSymbol = null;
+            foreach (Autodesk.Revit.DB.Element element in eles)
             {
-                fs = tempe1 as FamilySymbol;
+                fs = element as FamilySymbol;
                 // The first family whose name matches ends the search, even when it has no type of
                 // the same name.
                 if (fs.Category != null && fs.Family.Name == FamilyName)
                 {
-                    List<FamilySymbol> fss = new List<FamilySymbol>();
-                    foreach (ElementId fi in fs.Family.GetFamilySymbolIds())
+                    List<FamilySymbol> legendSymbols = new List<FamilySymbol>();
+                    foreach (ElementId id in fs.Family.GetFamilySymbolIds())
                     {
-                        fss.Add((FamilySymbol)m_Doc.GetElement(fi));
+                        legendSymbols.Add((FamilySymbol)m_Doc.GetElement(id));
                     }
-                    foreach (FamilySymbol f in fss)
+                    foreach (FamilySymbol symbol in legendSymbols)
                     {
-                        if (f.Name == FamilyName)
+                        if (symbol.Name == FamilyName)
                         {
-                            tempfs = f;
+                            legendSymbol = symbol;
                             break;
                         }
                     }
@@ -1266,12 +1265,12 @@ namespace MiraDor.Electrical
             {
                 // Revit requires a symbol to be activated before an instance of it is placed.
                 // Otherwise the creation call fails.
-                if (!tempfs.IsActive)
+                if (!legendSymbol.IsActive)
                 {
-                    tempfs.Activate();
+                    legendSymbol.Activate();
                 }
                 //此处将单位转化成内置英尺后进行放置
-                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X, dut), Unit.ConvertToAPI(Coordinate.Y, dut), 0), tempfs, m_Doc.ActiveView);
+                m_Doc.Create.NewFamilyInstance(new XYZ(Unit.ConvertToAPI(Coordinate.X, dut), Unit.ConvertToAPI(Coordinate.Y, dut), 0), legendSymbol, m_Doc.ActiveView);
             }
             catch (Exception e)
             {
