@@ -228,8 +228,6 @@ namespace Autodesk.Revit.DB
         public byte Blue { get; }
     }
 
-    public class LinePattern { }
-
     public class ElementId
     {
         public static ElementId InvalidElementId { get; } = new ElementId(-1);

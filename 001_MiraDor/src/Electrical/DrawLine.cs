@@ -73,10 +73,8 @@ namespace MiraDor.Electrical
         public Result Draw()
         {
 
-            Autodesk.Revit.DB.Settings settings = m_Document.Settings;
-            Autodesk.Revit.DB.Categories categories = settings.Categories;   
             // This fallback name is used only for a style that none of the cases below lists.
-            String my_mame = "细线";
+            String lineStyleName = "细线";
             // Every style created here is a subcategory of the built-in Lines category. That is
             // what lets its graphics style be assigned to a detail curve's LineStyle.
             Category ElectricBaseCategory = m_Document.Settings.Categories.get_Item(BuiltInCategory.OST_Lines);//OST_Lines 普通的模型线
@@ -89,109 +87,109 @@ namespace MiraDor.Electrical
             {
                 case LineStyleType.E_POWER_LINE:
                     {
-                        my_mame = "电-消防电源线";
+                        lineStyleName = "电-消防电源线";
                     }
                     break;
                 case LineStyleType.E_SIGNAL_LINE:
                     {
-                        my_mame = "电-消防信号线";
+                        lineStyleName = "电-消防信号线";
                     }
                     break;
                 case LineStyleType.E_TEL_LINE:
                     {
-                        my_mame = "电-消防电话线";
+                        lineStyleName = "电-消防电话线";
                     }
                     break;
                 case LineStyleType.E_BROADCAST_LINE:
                     {
-                        my_mame = "电-消防广播线";
+                        lineStyleName = "电-消防广播线";
                     }
                     break;
 
 
                 case LineStyleType.E_MAINPOWER_LINE:
                     {
-                        my_mame = "电-主消防电源线";
+                        lineStyleName = "电-主消防电源线";
                     }
                     break;
                 case LineStyleType.E_MAINSIGNAL_LINE:
                     {
-                        my_mame = "电-主消防信号线";
+                        lineStyleName = "电-主消防信号线";
                     }
                     break;
                 case LineStyleType.E_MAINTEL_LINE:
                     {
-                        my_mame = "电-主消防电话线";
+                        lineStyleName = "电-主消防电话线";
                     }
                     break;
                 case LineStyleType.E_MAINBROADCAST_LINE:
                     {
-                        my_mame = "电-主消防广播线";
+                        lineStyleName = "电-主消防广播线";
                     }
                     break;
                     
                 case LineStyleType.E_H_BLOCK_LINE :
                     {
-                        my_mame = "配电-横向-外框线";
+                        lineStyleName = "配电-横向-外框线";
                     }
                     break;
 
                 case LineStyleType.E_H_BUS_LINE :
                     {
-                        my_mame = "配电-横向-母线";
+                        lineStyleName = "配电-横向-母线";
                     }
                     break;
 
 
                 case LineStyleType.E_H_INLET_LINE :
                     {
-                        my_mame = "配电-横向-干线";
+                        lineStyleName = "配电-横向-干线";
                     }
                     break;
                 case LineStyleType.E_H_OUTLET_LINE:
                     {
-                        my_mame = "配电-横向-支线";
+                        lineStyleName = "配电-横向-支线";
                     }
                     break;
                 case LineStyleType.E_H_PANEL_LINE:
                     {
-                        my_mame = "配电-横向-配电箱线";
+                        lineStyleName = "配电-横向-配电箱线";
                     }
                     break;
               
                 case LineStyleType.E_V_GRID_LINE:
                     {
-                        my_mame = "配电-竖向-表格线";
+                        lineStyleName = "配电-竖向-表格线";
                     }
                     break;
                 case LineStyleType.E_V_BUS_LINE:
                     {
-                        my_mame = "配电-竖向-母线";
+                        lineStyleName = "配电-竖向-母线";
                     }
                     break;
                 case LineStyleType.E_V_INLET_LINE:
                     {
-                        my_mame = "配电-竖向-干线";
+                        lineStyleName = "配电-竖向-干线";
                     }
                     break;
                 case LineStyleType.E_V_OUTLET_LINE:
                     {
-                        my_mame = "配电-竖向-支线";
+                        lineStyleName = "配电-竖向-支线";
                     }
                     break;
                 case LineStyleType.E_V_PANEL_LINE:
                     {
-                        my_mame = "配电-竖向-配电箱线";
+                        lineStyleName = "配电-竖向-配电箱线";
                     }
                     break;
                 case LineStyleType.E_V_ANNOTATION_LINE:
                     {
-                        my_mame = "配电-竖向-注释线";
+                        lineStyleName = "配电-竖向-注释线";
                     }
                     break;
                 case LineStyleType.E_V_ELC_LINE:
                     {
-                        my_mame = "配电-竖向-应急照明充电线";
+                        lineStyleName = "配电-竖向-应急照明充电线";
                     }
                     break;
 
@@ -205,10 +203,9 @@ namespace MiraDor.Electrical
             // that already has the name keeps whatever colour and weight it has now, including
             // user edits, so changing values below affects only documents that don't yet have the
             // style.
-            if (!ElectricBaseCategory.SubCategories.Contains(my_mame))
+            if (!ElectricBaseCategory.SubCategories.Contains(lineStyleName))
             {
                 Autodesk.Revit.DB.Color color = new Autodesk.Revit.DB.Color(255, 255, 255);
-                Autodesk.Revit.DB.LinePattern its_pattern = new Autodesk.Revit.DB.LinePattern();
 
 
                 // This switch must list the same styles as the naming switch above. A style that
@@ -218,7 +215,7 @@ namespace MiraDor.Electrical
                  
                     case LineStyleType.E_POWER_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 0);
                             newline.LineColor = color;
                             // The weight is a Revit line-weight pen number, not a thickness. For
@@ -229,7 +226,7 @@ namespace MiraDor.Electrical
                          break;
                     case LineStyleType.E_SIGNAL_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(0, 255, 255);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -237,7 +234,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_TEL_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 255);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -246,7 +243,7 @@ namespace MiraDor.Electrical
                     case LineStyleType.E_BROADCAST_LINE:
                         {
 
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             // Broadcast wiring uses the same magenta as telephone wiring, so the
                             // two types can be told apart only by the style name.
                             color = new Autodesk.Revit.DB.Color(255, 0, 255);
@@ -257,7 +254,7 @@ namespace MiraDor.Electrical
                         
                     case LineStyleType.E_MAINPOWER_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 0);
                             newline.LineColor = color;
                             // A main line differs from its normal counterpart only in weight: 8
@@ -267,7 +264,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_MAINSIGNAL_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(0, 255, 255);
                             newline.LineColor = color;
                             newline.SetLineWeight(8, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -275,7 +272,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_MAINTEL_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 255);
                             newline.LineColor = color;
                             newline.SetLineWeight(8, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -284,7 +281,7 @@ namespace MiraDor.Electrical
                     case LineStyleType.E_MAINBROADCAST_LINE:
                         {
 
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 255);
                             newline.LineColor = color;
                             newline.SetLineWeight(8, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -293,7 +290,7 @@ namespace MiraDor.Electrical
         
                     case LineStyleType.E_H_BLOCK_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(128, 128, 128);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -301,7 +298,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_H_BUS_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             // The horizontal distribution lines are weighted by role: bus 8, inlet
                             // 5, outlet 2, and block and panel 1.
                             color = new Autodesk.Revit.DB.Color(255, 63, 0);
@@ -312,7 +309,7 @@ namespace MiraDor.Electrical
          
                     case LineStyleType.E_H_INLET_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 191);
                             newline.LineColor = color;
                             newline.SetLineWeight(5, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -322,7 +319,7 @@ namespace MiraDor.Electrical
                             
                     case LineStyleType.E_H_OUTLET_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0, 191);
                             newline.LineColor = color;
                             newline.SetLineWeight(2, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -330,7 +327,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_H_PANEL_LINE :
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(128, 128, 128);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -339,7 +336,7 @@ namespace MiraDor.Electrical
 
                     case LineStyleType.E_V_GRID_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(100, 100, 100);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -347,7 +344,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_V_BUS_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             // The vertical distribution lines use green for bus, inlet and outlet,
                             // with weights 8, 6 and 2.
                             color = new Autodesk.Revit.DB.Color(0, 255, 0);
@@ -358,7 +355,7 @@ namespace MiraDor.Electrical
 
                     case LineStyleType.E_V_INLET_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(0, 255, 0);
                             newline.LineColor = color;
                             newline.SetLineWeight(6, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -368,7 +365,7 @@ namespace MiraDor.Electrical
 
                     case LineStyleType.E_V_OUTLET_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(0, 255, 0);
                             newline.LineColor = color;
                             newline.SetLineWeight(2, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -376,7 +373,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_V_PANEL_LINE :
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 255, 0);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -384,7 +381,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_V_ANNOTATION_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 255, 0);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -392,7 +389,7 @@ namespace MiraDor.Electrical
                         break;
                     case LineStyleType.E_V_ELC_LINE:
                         {
-                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, my_mame);
+                            newline = m_Document.Settings.Categories.NewSubcategory(ElectricBaseCategory, lineStyleName);
                             color = new Autodesk.Revit.DB.Color(255, 0,255);
                             newline.LineColor = color;
                             newline.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -407,7 +404,7 @@ namespace MiraDor.Electrical
             else
             {
                 // Reuses the existing subcategory by name, with its current colour and weight.
-                newline = ElectricBaseCategory.SubCategories.get_Item(my_mame);
+                newline = ElectricBaseCategory.SubCategories.get_Item(lineStyleName);
             }
             
 
@@ -415,7 +412,6 @@ namespace MiraDor.Electrical
             // running the family-template check.
             foreach (Line singleline in m_LineArray)
             {
-                Curve aa = singleline;
                 DetailCurve detailCurve = null;
                 
      
@@ -424,7 +420,7 @@ namespace MiraDor.Electrical
                 // style here.
                 if (!m_Document.IsFamilyDocument)
                 {
-                    detailCurve = m_Document.Create.NewDetailCurve(m_Document.ActiveView, aa);
+                    detailCurve = m_Document.Create.NewDetailCurve(m_Document.ActiveView, singleline);
                     detailCurve.LineStyle = newline.GetGraphicsStyle(GraphicsStyleType.Projection);
                 }
                 else
@@ -443,7 +439,7 @@ namespace MiraDor.Electrical
                     }
 
                     detailCurve = m_Document.FamilyCreate.NewDetailCurve(
-                                                m_Document.ActiveView, aa);
+                                                m_Document.ActiveView, singleline);
                 }
             }
             return Result.Succeeded;
