@@ -20,7 +20,7 @@ namespace MiraDor.Plumbing.Drainage
 		/// <summary>
         /// 默认的楼层高度
         /// </summary>
-        private const double DefaultLevelHight = 10.0;
+        private const double DefaultLevelHeight = 10.0;
         /// <summary>
         /// 立管之间默认的距离
         /// </summary>
@@ -248,11 +248,11 @@ namespace MiraDor.Plumbing.Drainage
                         if (Math.Abs(currentStartPoint.Z - currentEndPoint.Z) < 1E-06)
                         {
                             //判断是否是家禽支管
-                            double CurrentLevelHight = GetCurrentElementLevelHight(childNode);
-                            double NextLevelHight = GetCurrentElementNextLevelHight(childNode);
+                            double CurrentLevelHeight = GetCurrentElementLevelHeight(childNode);
+                            double NextLevelHeight = GetCurrentElementNextLevelHeight(childNode);
                             // This runs ifHomePipe on the whole subtree. One child leaving the
                             // floor band is enough to stop the branch from being reduced.
-                            if (ifHomePipe(childNode, CurrentLevelHight, NextLevelHight))
+                            if (ifHomePipe(childNode, CurrentLevelHeight, NextLevelHeight))
                             {
                                 childNode.PipeType = TreeNode.PipeObjectType.HOME_PIPE;
                                 childNode.ChildNodes.Clear();
@@ -345,9 +345,9 @@ namespace MiraDor.Plumbing.Drainage
             //如果当前节点的父节点是立管,那么后判断是否是家禽支管
             if (elementNode.Parent != null && elementNode.Parent.PipeType == TreeNode.PipeObjectType.STAND_PIPE && elementNode.PipeType == TreeNode.PipeObjectType.HORIZONTAL_PIPE)
             {
-                double CurrentLevelHight = GetCurrentElementLevelHight(elementNode);
-                double NextLevelHight = GetCurrentElementNextLevelHight(elementNode);
-                if (ifHomePipe(elementNode, CurrentLevelHight, NextLevelHight))
+                double CurrentLevelHeight = GetCurrentElementLevelHeight(elementNode);
+                double NextLevelHeight = GetCurrentElementNextLevelHeight(elementNode);
+                if (ifHomePipe(elementNode, CurrentLevelHeight, NextLevelHeight))
                 {
                     elementNode.PipeType = TreeNode.PipeObjectType.HOME_PIPE;
                     elementNode.ChildNodes.Clear();
@@ -679,43 +679,43 @@ namespace MiraDor.Plumbing.Drainage
             LocationCurve currentPipeCurve = currentPipe.Location as LocationCurve;
             XYZ currentStartPoint = currentPipeCurve.Curve.GetEndPoint(0);
             XYZ currentEndPoint = currentPipeCurve.Curve.GetEndPoint(1);
-            double CurrntLevelHight = 0;
-            double nextLevelHight = 0;
+            double CurrentLevelHeight = 0;
+            double nextLevelHeight = 0;
             // Horizontal and in-unit pipes get their floor band from the start point. Risers get
             // it from their lower end.
             if (elementNode.PipeType == TreeNode.PipeObjectType.HORIZONTAL_PIPE || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
             {
-                CurrntLevelHight = GetCurrentElementLevelHight(elementNode);
-                nextLevelHight = GetCurrentElementNextLevelHight(elementNode);
+                CurrentLevelHeight = GetCurrentElementLevelHeight(elementNode);
+                nextLevelHeight = GetCurrentElementNextLevelHeight(elementNode);
             }
             else
             {
                 //判断起点高还是终点高
                 if (currentStartPoint.Z > currentEndPoint.Z)
                 {
-                    CurrntLevelHight = GetCurrentElementLevelHight(currentEndPoint.Z);
-                    nextLevelHight = GetCurrentElementNextLevelHight(currentEndPoint.Z);
+                    CurrentLevelHeight = GetCurrentElementLevelHeight(currentEndPoint.Z);
+                    nextLevelHeight = GetCurrentElementNextLevelHeight(currentEndPoint.Z);
 
                 }
                 else
                 {
-                    CurrntLevelHight = GetCurrentElementLevelHight(currentStartPoint.Z);
-                    nextLevelHight = GetCurrentElementNextLevelHight(currentStartPoint.Z);
+                    CurrentLevelHeight = GetCurrentElementLevelHeight(currentStartPoint.Z);
+                    nextLevelHeight = GetCurrentElementNextLevelHeight(currentStartPoint.Z);
                 }
             }
             if (currentPipe != null)
             {
                 //判断管线属于哪一层的
-                if (currentStartPoint.Z > CurrntLevelHight &&
-                    currentEndPoint.Z > CurrntLevelHight &&
-                    currentStartPoint.Z < nextLevelHight &&
-                    currentEndPoint.Z < nextLevelHight)
+                if (currentStartPoint.Z > CurrentLevelHeight &&
+                    currentEndPoint.Z > CurrentLevelHeight &&
+                    currentStartPoint.Z < nextLevelHeight &&
+                    currentEndPoint.Z < nextLevelHeight)
                 {
                     elementNode.Level = GetElementLevel(currentStartPoint.Z);
                 }
                 else
                 {
-                    if (currentStartPoint.Z > nextLevelHight || currentEndPoint.Z > nextLevelHight)
+                    if (currentStartPoint.Z > nextLevelHeight || currentEndPoint.Z > nextLevelHeight)
                     {
                         if (currentStartPoint.Z > currentEndPoint.Z)
                         {
@@ -736,7 +736,7 @@ namespace MiraDor.Plumbing.Drainage
         /// </summary>
         /// <param name="elementNode"></param>
         /// <returns></returns>
-        private bool ifHomePipe(TreeNode elementNode, double CurrentLevelHight, double NextLevelHight)
+        private bool ifHomePipe(TreeNode elementNode, double CurrentLevelHeight, double NextLevelHeight)
         {
             LocationCurve parentCurve = (GetElementById(elementNode.Id) as Pipe).Location as LocationCurve;
             XYZ parentStartPoint = parentCurve.Curve.GetEndPoint(0);
@@ -744,10 +744,10 @@ namespace MiraDor.Plumbing.Drainage
             // A branch counts as in-unit only when both ends lie between the current level and 0.1
             // ft above the next level, and every descendant passes the same test. An empty subtree
             // passes.
-            if ((parentStartPoint.Z - NextLevelHight) > 0.1
-                || parentStartPoint.Z < CurrentLevelHight
-                || (parentEndPoint.Z - NextLevelHight) > 0.1
-                || parentEndPoint.Z < CurrentLevelHight)
+            if ((parentStartPoint.Z - NextLevelHeight) > 0.1
+                || parentStartPoint.Z < CurrentLevelHeight
+                || (parentEndPoint.Z - NextLevelHeight) > 0.1
+                || parentEndPoint.Z < CurrentLevelHeight)
             {
                 return false;
             }
@@ -755,7 +755,7 @@ namespace MiraDor.Plumbing.Drainage
             {
                 foreach (TreeNode childNode in elementNode.ChildNodes)
                 {
-                    if (!ifHomePipe(childNode, CurrentLevelHight, NextLevelHight))
+                    if (!ifHomePipe(childNode, CurrentLevelHeight, NextLevelHeight))
                     {
                         return false;
                     }
@@ -767,7 +767,7 @@ namespace MiraDor.Plumbing.Drainage
         /// 获取当前节点所属的楼层高度
         /// </summary>
         /// <returns>当前节点所属的楼层高度</returns>
-        private double GetCurrentElementLevelHight(TreeNode elementNode)
+        private double GetCurrentElementLevelHeight(TreeNode elementNode)
         {
             LocationCurve curve = (GetElementById(elementNode.Id) as Pipe).Location as LocationCurve;
             XYZ start = curve.Curve.GetEndPoint(0);
@@ -791,7 +791,7 @@ namespace MiraDor.Plumbing.Drainage
         /// 获取当前节点所属的楼层高度
         /// </summary>
         /// <returns>当前节点所属的楼层高度</returns>
-        private double GetCurrentElementLevelHight(double elevation)
+        private double GetCurrentElementLevelHeight(double elevation)
         {
             Level level = m_Level[0];
             foreach (Level le in m_Level)
@@ -811,7 +811,7 @@ namespace MiraDor.Plumbing.Drainage
         /// 获取当前节点所属的下一个楼层高度
         /// </summary>
         /// <returns></returns>
-        private double GetCurrentElementNextLevelHight(TreeNode elementNode)
+        private double GetCurrentElementNextLevelHeight(TreeNode elementNode)
         {
             LocationCurve curve = (GetElementById(elementNode.Id) as Pipe).Location as LocationCurve;
             XYZ start = curve.Curve.GetEndPoint(0);
@@ -829,7 +829,7 @@ namespace MiraDor.Plumbing.Drainage
         /// 获取指定高度所属的下一个楼层高度
         /// </summary>
         /// <returns>下一个楼层高度</returns>
-        private double GetCurrentElementNextLevelHight(double elevation)
+        private double GetCurrentElementNextLevelHeight(double elevation)
         {
             foreach (Level le in m_Level)
             {
@@ -895,7 +895,7 @@ namespace MiraDor.Plumbing.Drainage
             }
             index = endLevel - startLevel;
             //高度差
-            return index * DefaultLevelHight;
+            return index * DefaultLevelHeight;
         }
         /// <summary>
         /// 获取一个管段所属于的标高
@@ -966,7 +966,7 @@ namespace MiraDor.Plumbing.Drainage
             }
             index = endLevel - startLevel;
             //高度差
-            return index * DefaultLevelHight;
+            return index * DefaultLevelHeight;
         }
 
         /// <summary>
@@ -979,28 +979,28 @@ namespace MiraDor.Plumbing.Drainage
                 || elementNode.PipeType == TreeNode.PipeObjectType.STAND_PIPE 
                 || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
             {
-                XYZ PreviousPiont = new XYZ(0, 0, 0);
-                XYZ PreviousPiont1 = new XYZ(0, 0, 0);
-                XYZ PreviousPiont2 = new XYZ(0, 0, 0);
+                XYZ PreviousPoint = new XYZ(0, 0, 0);
+                XYZ PreviousPoint1 = new XYZ(0, 0, 0);
+                XYZ PreviousPoint2 = new XYZ(0, 0, 0);
                 int Num = 0;
                 foreach (XYZ point in elementNode.LinesEndPoint)
                 {
                     if (Num++ == 0)
                     {
-                        PreviousPiont = point;
+                        PreviousPoint = point;
                     }
                     else
                     {
-                        // Repeated points are skipped. After the loop, PreviousPiont1 and
-                        // PreviousPiont2 hold the last drawn segment, and the label is placed from
+                        // Repeated points are skipped. After the loop, PreviousPoint1 and
+                        // PreviousPoint2 hold the last drawn segment, and the label is placed from
                         // that segment.
-                        if (point.X != PreviousPiont.X || point.Y != PreviousPiont.Y)
+                        if (point.X != PreviousPoint.X || point.Y != PreviousPoint.Y)
                         {
                             //画线
-                            DrainageLine.Append(new XYZ(PreviousPiont.X, PreviousPiont.Y, 0), new XYZ(point.X, point.Y, 0));
-                            PreviousPiont1 = PreviousPiont;
-                            PreviousPiont = point;
-                            PreviousPiont2 = point;
+                            DrainageLine.Append(new XYZ(PreviousPoint.X, PreviousPoint.Y, 0), new XYZ(point.X, point.Y, 0));
+                            PreviousPoint1 = PreviousPoint;
+                            PreviousPoint = point;
+                            PreviousPoint2 = point;
                         }
                     }
                 }
@@ -1010,18 +1010,18 @@ namespace MiraDor.Plumbing.Drainage
                 // ft gives DN100.
                 diameter = diameter * 304.8;
                 string drawText = "DN" + diameter.ToString("f0");
-                if (PreviousPiont1.Y != PreviousPiont2.Y)
+                if (PreviousPoint1.Y != PreviousPoint2.Y)
                 {
                     // Segments of 8 units or less get no vertical label. Horizontal labels also
                     // need a length over 8, except in-unit branches, which are always labelled.
-                    if (Math.Abs(PreviousPiont1.Y - PreviousPiont2.Y) > 8)
+                    if (Math.Abs(PreviousPoint1.Y - PreviousPoint2.Y) > 8)
                     {
-                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPiont1.X - 1, m_Dut), Unit.ConvertToAPI(PreviousPiont1.Y + 6, m_Dut), 0), new XYZ(0, 1, 0), new XYZ(0, 1, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
+                        m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPoint1.X - 1, m_Dut), Unit.ConvertToAPI(PreviousPoint1.Y + 6, m_Dut), 0), new XYZ(0, 1, 0), new XYZ(0, 1, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
                     }
                 }
-                else if (Math.Abs(PreviousPiont1.X - PreviousPiont2.X) > 8 || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
+                else if (Math.Abs(PreviousPoint1.X - PreviousPoint2.X) > 8 || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
                 {
-                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPiont1.X + 1, m_Dut), Unit.ConvertToAPI(PreviousPiont1.Y + 1, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
+                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPoint1.X + 1, m_Dut), Unit.ConvertToAPI(PreviousPoint1.Y + 1, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, drawText);
                 }
 
                 //如果当前的节点是家禽支管
@@ -1029,7 +1029,7 @@ namespace MiraDor.Plumbing.Drainage
                 {
                     // The floor-drain symbol goes at the end of the 4-unit in-unit stub, which
                     // matches the +4 added in the layout.
-                    CreateFamilyInstance("地漏", new XYZ(PreviousPiont1.X + 4, PreviousPiont1.Y, 0));
+                    CreateFamilyInstance("地漏", new XYZ(PreviousPoint1.X + 4, PreviousPoint1.Y, 0));
                 }
                 //如果当前节点是立管标记属性
                 if (elementNode.PipeType == TreeNode.PipeObjectType.STAND_PIPE)
@@ -1044,9 +1044,9 @@ namespace MiraDor.Plumbing.Drainage
                             {
                                 if (parameter.AsString() != null)
                                 {
-                                    AnnotationLine.Append(new XYZ(PreviousPiont1.X, PreviousPiont1.Y - 1, 0), new XYZ(PreviousPiont1.X + 1, PreviousPiont1.Y - 2, 0));
-                                    AnnotationLine.Append(new XYZ(PreviousPiont1.X + 1, PreviousPiont1.Y - 2, 0), new XYZ(PreviousPiont1.X + 4, PreviousPiont1.Y - 2, 0));
-                                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPiont1.X + 3, m_Dut), Unit.ConvertToAPI(PreviousPiont1.Y - 1.2, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, parameter.AsString());
+                                    AnnotationLine.Append(new XYZ(PreviousPoint1.X, PreviousPoint1.Y - 1, 0), new XYZ(PreviousPoint1.X + 1, PreviousPoint1.Y - 2, 0));
+                                    AnnotationLine.Append(new XYZ(PreviousPoint1.X + 1, PreviousPoint1.Y - 2, 0), new XYZ(PreviousPoint1.X + 4, PreviousPoint1.Y - 2, 0));
+                                    m_Doc.Create.NewTextNote(m_Doc.ActiveView, new XYZ(Unit.ConvertToAPI(PreviousPoint1.X + 3, m_Dut), Unit.ConvertToAPI(PreviousPoint1.Y - 1.2, m_Dut), 0), new XYZ(1, 0, 0), new XYZ(1, 0, 0), 0.08, TextAlignFlags.TEF_ALIGN_CENTER, parameter.AsString());
                                 }
                             }
                         }
@@ -1277,7 +1277,7 @@ namespace MiraDor.Plumbing.Drainage
 								// The search gives up on a branch whose far end rises above the
 								// next floor over the caller's lowest point, so the open end is
 								// looked for within one floor.
-								if (currentPoint.Z > GetCurrentElementNextLevelHight(LastPoint.Z))
+								if (currentPoint.Z > GetCurrentElementNextLevelHeight(LastPoint.Z))
 								{
 									return null;
 								}

@@ -13,7 +13,7 @@ namespace MiraDor.Plumbing.Sprinkling
     public class TraversalTree
     {
         //默认楼层间隔高度，不足该值不算做遍历到下层立管/不换层
-        private const double DefaultLevelHight = 10.0;
+        private const double DefaultLevelHeight = 10.0;
 
         private const double DefaultStandPipeDistance = 10.0; //立管到管道末端试水装置和末端排水管的默认距离
 
@@ -383,9 +383,9 @@ namespace MiraDor.Plumbing.Sprinkling
                     {
                         if (Math.Abs(point0.Z - point1.Z) < 0.000001)
                         {
-                            double currentLevelHight = GetCurrentElementLevelHight(nodeId);
-                            double nextLevelHight = GetCurrentElementNextLevelHight(nodeId);
-                            if (this.ifHomePipe(nodeId, currentLevelHight, nextLevelHight))
+                            double currentLevelHeight = GetCurrentElementLevelHeight(nodeId);
+                            double nextLevelHeight = GetCurrentElementNextLevelHeight(nodeId);
+                            if (this.ifHomePipe(nodeId, currentLevelHeight, nextLevelHeight))
                             {
                                 nodeId.PipeType = TreeNode.PipeObjectType.HOME_PIPE;
                                 nodeId.ChildNodes.Clear();
@@ -493,9 +493,9 @@ namespace MiraDor.Plumbing.Sprinkling
                && elementNode.Parent.PipeType == TreeNode.PipeObjectType.STAND_PIPE
                && elementNode.PipeType == TreeNode.PipeObjectType.HORIZONTAL_PIPE)
             {
-                double currentLevelHight = GetCurrentElementLevelHight(elementNode);
-                double nextLevelHight = GetCurrentElementNextLevelHight(elementNode);
-                if (this.ifHomePipe(elementNode, currentLevelHight, nextLevelHight))
+                double currentLevelHeight = GetCurrentElementLevelHeight(elementNode);
+                double nextLevelHeight = GetCurrentElementNextLevelHeight(elementNode);
+                if (this.ifHomePipe(elementNode, currentLevelHeight, nextLevelHeight))
                 {
                     elementNode.PipeType = TreeNode.PipeObjectType.HOME_PIPE;
                     elementNode.ChildNodes.Clear();
@@ -794,13 +794,13 @@ namespace MiraDor.Plumbing.Sprinkling
             Autodesk.Revit.DB.LocationCurve locationCurve = (pipe.Location as Autodesk.Revit.DB.LocationCurve);
             Autodesk.Revit.DB.XYZ point0 = locationCurve.Curve.GetEndPoint(0);
             Autodesk.Revit.DB.XYZ point1 = locationCurve.Curve.GetEndPoint(1);
-            double currentLevelHight = 0;
-            double nextLevelHight = 0;
+            double currentLevelHeight = 0;
+            double nextLevelHeight = 0;
             if (elementNode.PipeType == TreeNode.PipeObjectType.HORIZONTAL_PIPE
                 || elementNode.PipeType == TreeNode.PipeObjectType.HOME_PIPE)
             {
-                currentLevelHight = GetCurrentElementLevelHight(elementNode);
-                nextLevelHight = GetCurrentElementNextLevelHight(elementNode);
+                currentLevelHeight = GetCurrentElementLevelHeight(elementNode);
+                nextLevelHeight = GetCurrentElementNextLevelHeight(elementNode);
             }
             else
             {
@@ -808,13 +808,13 @@ namespace MiraDor.Plumbing.Sprinkling
                 // levels 0, 10, 20 uses the band 0 to 10.
                 if (point0.Z > point1.Z)
                 {
-                    currentLevelHight = GetCurrentElementLevelHight(point1.Z);
-                    nextLevelHight = GetCurrentElementNextLevelHight(point1.Z);
+                    currentLevelHeight = GetCurrentElementLevelHeight(point1.Z);
+                    nextLevelHeight = GetCurrentElementNextLevelHeight(point1.Z);
                 }
                 else
                 {
-                    currentLevelHight = GetCurrentElementLevelHight(point0.Z);
-                    nextLevelHight = GetCurrentElementNextLevelHight(point0.Z);
+                    currentLevelHeight = GetCurrentElementLevelHeight(point0.Z);
+                    nextLevelHeight = GetCurrentElementNextLevelHeight(point0.Z);
                 }
             }
 
@@ -823,12 +823,12 @@ namespace MiraDor.Plumbing.Sprinkling
                 // Both ends lie strictly inside the band, which takes the level of endpoint 0. If
                 // one end passes the next level, the higher end's level is used. A pipe that sits
                 // exactly on a level line keeps its current level.
-                if (point0.Z > currentLevelHight && point1.Z > currentLevelHight
-                    && point0.Z < nextLevelHight && point1.Z < nextLevelHight)
+                if (point0.Z > currentLevelHeight && point1.Z > currentLevelHeight
+                    && point0.Z < nextLevelHeight && point1.Z < nextLevelHeight)
                 {
                     elementNode.Level = this.GetElementLevel(point0.Z);
                 }
-                else if (point0.Z > nextLevelHight || point1.Z > nextLevelHight)
+                else if (point0.Z > nextLevelHeight || point1.Z > nextLevelHeight)
                 {
                     if (point0.Z > point1.Z)//起始节点离主管道节点近
                     {
@@ -845,23 +845,23 @@ namespace MiraDor.Plumbing.Sprinkling
 
         }
 
-        private bool ifHomePipe(TreeNode elementNode, double CurrentLevelHight, double NextLevelHight)
+        private bool ifHomePipe(TreeNode elementNode, double CurrentLevelHeight, double NextLevelHeight)
         {
             Autodesk.Revit.DB.LocationCurve nodeLocationCurve = (this.GetElementById(elementNode.Id) as Autodesk.Revit.DB.Plumbing.Pipe).Location as Autodesk.Revit.DB.LocationCurve;
             Autodesk.Revit.DB.XYZ point0 = nodeLocationCurve.Curve.GetEndPoint(0);
             Autodesk.Revit.DB.XYZ point1 = nodeLocationCurve.Curve.GetEndPoint(1);
             // The whole subtree must lie between the floor below and 0.1 ft above the next floor.
             // A pipe sitting exactly on the lower level passes.
-            if (point0.Z - NextLevelHight > 0.1
-                || point0.Z - CurrentLevelHight < 0
-                || point1.Z - NextLevelHight > 0.1
-                || point1.Z - CurrentLevelHight < 0)
+            if (point0.Z - NextLevelHeight > 0.1
+                || point0.Z - CurrentLevelHeight < 0
+                || point1.Z - NextLevelHeight > 0.1
+                || point1.Z - CurrentLevelHeight < 0)
             {
                 return false;
             }
             foreach (TreeNode nodeId in elementNode.ChildNodes)
             {
-                if (!this.ifHomePipe(nodeId, CurrentLevelHight, NextLevelHight))
+                if (!this.ifHomePipe(nodeId, CurrentLevelHeight, NextLevelHeight))
                 {
                     return false;
                 }
@@ -870,7 +870,7 @@ namespace MiraDor.Plumbing.Sprinkling
         }
 
         //获取当前节点的层高,区间段确定，即中国字符不能作为楼层名称。
-        private double GetCurrentElementLevelHight(TreeNode elementNode)
+        private double GetCurrentElementLevelHeight(TreeNode elementNode)
         {
             Autodesk.Revit.DB.LocationCurve nodeLocationCurve = (this.GetElementById(elementNode.Id) as Autodesk.Revit.DB.Plumbing.Pipe).Location as Autodesk.Revit.DB.LocationCurve;
             Autodesk.Revit.DB.XYZ point0 = nodeLocationCurve.Curve.GetEndPoint(0);
@@ -888,7 +888,7 @@ namespace MiraDor.Plumbing.Sprinkling
             return topLevel.Elevation;
         }
         //获取当前节点的层高,区间段确定，即中国字符不能作为楼层名称。
-        private double GetCurrentElementLevelHight(double elevation)
+        private double GetCurrentElementLevelHeight(double elevation)
         {
             Autodesk.Revit.DB.Level topLevel = null;
             foreach (Autodesk.Revit.DB.Level nodeLevel in m_Level)
@@ -902,7 +902,7 @@ namespace MiraDor.Plumbing.Sprinkling
             return topLevel.Elevation;
         }
         //获取当前节点的下层高
-        private double GetCurrentElementNextLevelHight(TreeNode elementNode)
+        private double GetCurrentElementNextLevelHeight(TreeNode elementNode)
         {
             Autodesk.Revit.DB.LocationCurve nodeLocationCurve = (this.GetElementById(elementNode.Id) as Autodesk.Revit.DB.Plumbing.Pipe).Location as Autodesk.Revit.DB.LocationCurve;
             Autodesk.Revit.DB.XYZ point0 = nodeLocationCurve.Curve.GetEndPoint(0);
@@ -918,7 +918,7 @@ namespace MiraDor.Plumbing.Sprinkling
             return m_MaxLevel.Elevation;
         }
         //获取当前节点的下层高
-        private double GetCurrentElementNextLevelHight(double elevation)
+        private double GetCurrentElementNextLevelHeight(double elevation)
         {
             foreach (Autodesk.Revit.DB.Level nodeLevel in m_Level)
             {
@@ -1515,7 +1515,7 @@ namespace MiraDor.Plumbing.Sprinkling
                                         elementPoint = elementtLocationPoint.Point;
                                     }
                                     //检查立管是向下还是向上
-                                    if (elementPoint.Z > this.GetCurrentElementNextLevelHight(inputPoint.Z))
+                                    if (elementPoint.Z > this.GetCurrentElementNextLevelHeight(inputPoint.Z))
                                     {
                                         break;//直接跳出，如果满足上层没有无下层立管，就不转换
                                     }

@@ -25,7 +25,7 @@ namespace MiraDor.Plumbing.WaterSupply
         /// The vertical schematic distance between two adjacent levels in the list. A pipe two
         /// levels above the starting pipe's level is placed at Y = 2 * 10 = 20.
         /// </summary>
-        private const double DefaultLevelHight = 10.0;
+        private const double DefaultLevelHeight = 10.0;
         /// <summary>
         /// The base spacing for layout offsets. Horizontal runs step right by 10/2 = 5, and
         /// vertical offsets use 10/5 = 2 or 10/10 = 1.
@@ -340,11 +340,11 @@ namespace MiraDor.Plumbing.WaterSupply
                         {//获取树干立管点
                             // Both branches are identical: the root riser is always drawn one
                             // level height upward from the origin.
-                            elementNode.LinesEndPoint.Add(new XYZ(parentRefxyz.X, parentRefxyz.Y + DefaultLevelHight, 0.0));
+                            elementNode.LinesEndPoint.Add(new XYZ(parentRefxyz.X, parentRefxyz.Y + DefaultLevelHeight, 0.0));
                         }
                         else
                         {
-                            elementNode.LinesEndPoint.Add(new XYZ(parentRefxyz.X, parentRefxyz.Y + DefaultLevelHight, 0.0));
+                            elementNode.LinesEndPoint.Add(new XYZ(parentRefxyz.X, parentRefxyz.Y + DefaultLevelHeight, 0.0));
                         }        
                     }
                     else
@@ -548,7 +548,7 @@ namespace MiraDor.Plumbing.WaterSupply
                 p2++;
             }
             p2 = p1 - n;
-            return p2 * DefaultLevelHight;
+            return p2 * DefaultLevelHeight;
         }
 
         /// <summary>
@@ -575,7 +575,7 @@ namespace MiraDor.Plumbing.WaterSupply
                 p2++;
             }
             p2 = p1 - n;
-            return p2 * DefaultLevelHight;
+            return p2 * DefaultLevelHeight;
         }
 
 
